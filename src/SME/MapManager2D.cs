@@ -1,0 +1,134 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Xml;
+
+namespace SME {
+
+	[ExecuteInEditMode]
+	public class MapManager2D : MapManager {
+		protected override void Start() {
+			if (gridPrefab != null && Singleton<Grid2D>.Instance == null) {
+				gridInstance = gridPrefab.Instantiate(Vector3.zero, Quaternion.identity);
+				gridInstance.transform.parent = transform;
+				gridInstance.GetComponent<Grid2D>().HideGrid();
+			}
+			if (Application.isPlaying) {
+				LoadMaps();
+			}
+		}
+		
+		/// <summary>
+		/// A map is valid only when no placement obstruction in the scene reports it cannot be
+		/// built.
+		/// </summary>
+		public override bool IsMapValid() {
+			
+			PlacementObstruction2D[] invalid = FindObjectsOfType<PlacementObstruction2D>();
+			foreach (PlacementObstruction2D obstruction in invalid) {
+				if (!obstruction.canBuild) {
+					return false;
+				}
+			}
+			return true;
+		}
+		
+		public override GameObject[] GetInvalidObjects() {
+			System.Collections.Generic.List<GameObject> invalidObjects = new System.Collections.Generic.List<GameObject>();
+			PlacementObstruction2D[] invalid = FindObjectsOfType<PlacementObstruction2D>();
+			foreach (PlacementObstruction2D obstruction in invalid) {
+				if (!obstruction.canBuild) {
+					invalidObjects.Add(obstruction.gameObject);
+				}
+			}
+			return invalidObjects.ToArray();
+		}
+		
+		/// <summary>
+		/// Instantiates saved prefabs from the XML, yielding to the next frame whenever a frame's
+		/// work exceeds loadingMaxFrameTime milliseconds.
+		/// </summary>
+		protected override IEnumerator LoadMapObjects(Map map, bool useLoadBalancing, Action<bool, string> mapLoadedCallback) {
+			XmlDocument xmlDoc = new XmlDocument();
+			xmlDoc.LoadXml(map.GetXMLData());
+			XmlNodeList prefabs = xmlDoc.SelectNodes ("Map/GameObjects/Prefab");
+			bool error = false;
+			float startTime = Time.realtimeSinceStartup;
+			float timeDifference = Time.realtimeSinceStartup;
+			foreach (XmlNode prefab in prefabs)
+			{
+				// loadingMaxFrameTime is in milliseconds and realtimeSinceStartup in seconds,
+				// hence the division by 1000.
+				if(useLoadBalancing && (Time.realtimeSinceStartup - timeDifference) > (Singleton<SnappyMapEditor>.Instance.loadingMaxFrameTime / 1000f)) {
+					yield return new WaitForEndOfFrame();
+					timeDifference = Time.realtimeSinceStartup;
+				}
+				string name = prefab.SelectSingleNode("Name").InnerText;
+				XmlNode posNode = prefab.SelectSingleNode ("Pos");
+				float zPos = 0;
+				float xPos;
+				float yPos;
+				// The first bad value reports failure and stops the load; objects already created
+				// stay in the scene.
+				if(!float.TryParse(posNode.SelectSingleNode("X").InnerText, out xPos) && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Invalid position value, " + name);
+					error = true;
+					break;
+				}
+				if(!float.TryParse(posNode.SelectSingleNode("Y").InnerText, out yPos) && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Invalid position value, " + name);
+					error = true;
+					break;
+				}
+				if(!float.TryParse(posNode.SelectSingleNode("Z").InnerText, out zPos) && mapLoadedCallback != null) {
+					mapLoadedCallback (false, "Invalid position value, " + name);
+					error = true;
+					break;
+				}
+				XmlNode rotNode = prefab.SelectSingleNode("Rot");
+				float zRot = 0;
+				float xRot;
+				float yRot;
+				if(!float.TryParse(rotNode.SelectSingleNode("X").InnerText, out xRot) && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Invalid rotation value, " + name);
+					error = true;
+					break;
+				}
+				if(!float.TryParse(rotNode.SelectSingleNode("Y").InnerText, out yRot) && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Invalid rotation value, " + name);
+					error = true;
+					break;
+				}
+				if(!float.TryParse(rotNode.SelectSingleNode("Z").InnerText, out zRot) && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Invalid rotation value, " + name);
+					error = true;
+					break;
+				}
+				GameObject g = null;
+				
+				// The saved name carries the prefab group, which is split off to look up the
+				// prefab.
+				g = Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
+				
+				if(g == null && mapLoadedCallback != null) {
+					mapLoadedCallback(false, "Unable to find specified prefab, " + name);
+					error = true;
+					break;
+				}
+				GameObject instantiated = g.Instantiate(new Vector3(xPos, yPos, zPos), new Vector3(xRot, yRot, zRot));
+				// The group prefix is put back on the name so the object can be found again when
+				// editing or saving.
+				instantiated.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(PrefabGroup.GetPrefabGroupFromGameObject(name), instantiated.name);
+				instantiated.transform.parent = GetMapRoot().transform;
+				// Loaded objects lose their editing collider and obstruction, so they take no part
+				// in placement checks.
+				Destroy(instantiated.GetComponent<Obstruction2D>());
+				Destroy(instantiated.GetComponent<BoxCollider2D>());
+			}
+			// Success is reported only when no error stopped the loop.
+			if (mapLoadedCallback != null && !error) {
+				mapLoadedCallback(true, "Load time " + (Time.realtimeSinceStartup - startTime) + " seconds");
+			}
+		}
+	}
+}
