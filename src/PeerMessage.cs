@@ -224,3 +224,31 @@ public class LevelMessage
         this.message = message;
     }
 }
+
+public class PeerMessageType
+{
+    public const byte Data = 1;
+    public const byte Object = 2;
+    public const byte Action = 3;
+    public const byte Level = 4;
+}
+
+public class ActionMessageType
+{
+    public const byte ActivateObjectsWithColor = 1;
+    public const byte DeactivateObjectsWithColor = 2;
+    public const byte GateOpened = 3;
+    public const byte GateClosed = 4;
+    public const byte CollectedDiamond = 5;
+}
+
+public class LevelMessageType
+{
+    public const byte PlayerChange = 1;
+    public const byte Determine = 2;
+    public const byte Ready = 3;
+    public const byte PlayerDead = 4;
+    public const byte LevelFinished = 5;
+    public const byte Result = 6;
+    public const byte Disconnected = 7;
+}

@@ -2,6 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using SME;
 
+namespace SME;
+
 /// <summary>
 /// Scene-wide hub holding the managers, the paths and settings, and the current edit/play mode.
 /// </summary>

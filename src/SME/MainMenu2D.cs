@@ -45,7 +45,7 @@ namespace SME
             maps = new List<Map>();
             mapIndex = 0;
 
-            foreach (KeyValuePair<string, Map> map in SnappyMapEditor.Instance.mapManager.GetMaps(isDemo: true))
+            foreach (KeyValuePair<string, Map> map in SnappyMapEditor.Instance.mapManager.GetMaps(reloadFromDisk: true))
             {
                 maps.Add(map.Value);
             }

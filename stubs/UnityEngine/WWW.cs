@@ -1,0 +1,58 @@
+// Stand-in for Unity's WWW: a real HTTP GET on a background task (HttpClient honours the standard
+// http_proxy variable); `yield return www` waits until it is done.
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IDisposable, IYieldWait
+    {
+        static readonly HttpClient client = new HttpClient();
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        volatile bool done;
+        byte[] data;
+        string failure;
+
+        public string url { get; private set; }
+
+        public WWW(string url)
+        {
+            this.url = url;
+            Task.Run(async () =>
+            {
+                try
+                {
+                    using (HttpResponseMessage response = await client.GetAsync(url, cancel.Token))
+                    {
+                        data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
+                        if (!response.IsSuccessStatusCode) failure = (int)response.StatusCode + " " + response.ReasonPhrase;
+                    }
+                }
+                catch (Exception e) { failure = e.Message; data = data ?? new byte[0]; }
+                finally { done = true; }
+            });
+        }
+
+        public bool isDone { get { return done; } }
+        public bool keepWaiting { get { return !done; } }
+        public float progress { get { return done ? 1f : 0f; } }
+        public string error { get { return done ? failure : null; } }
+        public byte[] bytes { get { Ready(); return data; } }
+        public string text
+        {
+            get
+            {
+                Ready();
+                int bom = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
+                return Encoding.UTF8.GetString(data, bom, data.Length - bom);
+            }
+        }
+
+        void Ready() { if (!done) throw new InvalidOperationException("WWW is not ready downloading yet"); }
+
+        public void Dispose() { cancel.Cancel(); }
+    }
+}
