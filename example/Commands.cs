@@ -166,21 +166,29 @@ namespace Example
             foreach (string part in parts.Skip(1))
             {
                 if (value == null) throw new ArgumentException(path + ": null before " + part);
+                // On an object, a member it lacks is looked up on its components.
+                if (value is GameObject go && Find(go.GetType(), part) == null)
+                    value = go.GetComponents<Component>().FirstOrDefault(c => Find(c.GetType(), part) != null) ?? value;
                 MemberInfo member = Member(value.GetType(), part);
                 value = member is FieldInfo f ? f.GetValue(value) : ((PropertyInfo)member).GetValue(value);
             }
             return value;
         }
 
-        static MemberInfo Member(Type type, string name)
+        static MemberInfo Find(Type type, string name)
         {
-            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
+            const BindingFlags all = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
             for (Type t = type; t != null; t = t.BaseType)
             {
-                MemberInfo m = (MemberInfo)t.GetField(name, all | BindingFlags.DeclaredOnly) ?? t.GetProperty(name, all | BindingFlags.DeclaredOnly);
+                MemberInfo m = (MemberInfo)t.GetField(name, all) ?? t.GetProperty(name, all);
                 if (m != null) return m;
             }
-            throw new MissingMemberException(type.Name + " has no member " + name);
+            return null;
+        }
+
+        static MemberInfo Member(Type type, string name)
+        {
+            return Find(type, name) ?? throw new MissingMemberException(type.Name + " has no member " + name);
         }
 
         static object Convert(string s, Type t)

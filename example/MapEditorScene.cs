@@ -42,8 +42,8 @@ namespace Example
 
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
-            cam.transform.position = new Vector3(0f, 10f, -10f);
-            cam.transform.eulerAngles = new Vector3(45f, 0f, 0f);
+            cam.transform.position = new Vector3(0f, 15f, 0f);
+            cam.transform.eulerAngles = new Vector3(90f, 0f, 0f);
             cam.AddComponent<MapEditorCamera>();
 
             EventSystem();

@@ -553,7 +553,8 @@ namespace SME
 
         protected virtual void AssignMapPreviewImage(Texture2D tex)
         {
-            // Reopening the save panel ends preview mode; the captured texture is not used here.
+            // Reopening the save panel ends preview mode and shows the captured texture.
+            savePreviewImage.texture = tex;
             SaveMapPanel();
             isTakingMapPreview = false;
         }

@@ -110,7 +110,13 @@ namespace SME
         // Loads the maps from the resources.assets file
         protected virtual void LoadMapsFromResources()
         {
-            
+            // The map texts in the editor's map folder, relative to the resources folder ("Maps").
+            string path = Singleton<SnappyMapEditor>.Instance.mapDirectoryEditor.Substring(Singleton<SnappyMapEditor>.Instance.resourcesDirectory.Length).Trim('/');
+
+            foreach (TextAsset text in Resources.LoadAll(path, typeof(TextAsset)))
+            {
+                LoadMapAttributes(new Map(text.text), text.name, MapAttributesLoaded, MapAttributesLoadError);
+            }
         }
 
         // Loads the maps from the map directory
@@ -297,6 +303,19 @@ namespace SME
 
             writer.WriteEndElement();
 
+            // LoadMapAttributes requires the preview image's Width and Height.
+            writer.WriteStartElement("PreviewImage");
+
+            writer.WriteStartElement("Width");
+            writer.WriteValue(Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth);
+            writer.WriteEndElement();
+
+            writer.WriteStartElement("Height");
+            writer.WriteValue(Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight);
+            writer.WriteEndElement();
+
+            writer.WriteEndElement();
+
             writer.WriteEndElement();
 
             writer.WriteStartElement("GameObjects");
@@ -376,8 +395,7 @@ namespace SME
 
             //Get map preview image
             XmlNode mapPreviewImage = xmlDoc.SelectSingleNode("Map/MapInfo/PreviewImage");
-            // A PreviewImage element with Width and Height is required; without it this throws,
-            // and SaveMapToXML does not write one.
+            // A PreviewImage element with Width and Height is required; without it this throws.
             int width = int.Parse(mapPreviewImage.SelectSingleNode("Width").InnerText);
             int height = int.Parse(mapPreviewImage.SelectSingleNode("Height").InnerText);
 
