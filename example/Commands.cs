@@ -26,6 +26,7 @@ namespace Example
   focus NAME | blur NAME   give or take an InputField's keyboard focus
   move NAME X Y [Z]        move the named object to X Y Z
   print PATH               print a value: T.member.member... or ObjectName.member...
+  where NAME               print where the named object is on the screen (for mouse commands)
   app focus | app blur     the application gains or loses focus
   scene NAME               load a scene
   quit";
@@ -66,6 +67,7 @@ namespace Example
                         Host.RunFrame();
                         return null;
                     case "print": return Show(Evaluate(w[1]));
+                    case "where": return Show(Camera.main.WorldToScreenPoint(Find(w[1]).transform.position));
                     case "app": Host.SendApplicationFocus(w[1] == "focus"); Host.RunFrame(); return null;
                     case "scene": Host.LoadScene(w[1]); Host.RunFrame(); return null;
                     default: return "Unknown command " + w[0] + ". Type 'help'.";
@@ -95,7 +97,9 @@ namespace Example
 
         static GameObject Find(string name)
         {
-            GameObject g = Host.AllObjects().FirstOrDefault(o => o.name == name);
+            string[] path = name.Split(new[] { '/' }, 2);
+            GameObject g = Host.AllObjects().FirstOrDefault(o => o.name == path[0]);
+            if (g != null && path.Length == 2) g = g.transform.Find(path[1])?.gameObject;
             if (g == null) throw new ArgumentException("No object named " + name);
             return g;
         }

@@ -23,6 +23,12 @@ namespace Game.Tests
             Host.RunFrame();
         }
 
+        /// <summary>Vector3 equality as Unity's == has it (within 1e-5).</summary>
+        public static void Near(Vector3 expected, Vector3 actual)
+        {
+            Assert.True(expected == actual, "Expected " + expected + ", actual " + actual);
+        }
+
         /// <summary>Runs the commands, one a line, and returns what the last one printed.</summary>
         public string Do(params string[] lines)
         {
