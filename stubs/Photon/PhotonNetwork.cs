@@ -22,14 +22,9 @@ public static class PhotonNetwork
     static PhotonPlayer localPlayer = new PhotonPlayer(true, -1, string.Empty);
 
     public static bool connected { get { return isOfflineMode || isConnected; } }
-    public static bool connectedAndReady { get { return connected; } }
-    public static bool inRoom { get { return currentRoom != null; } }
-    public static bool insideLobby { get { return isConnected && autoJoinLobby && currentRoom == null; } }
     public static Room room { get { return currentRoom; } }
     public static PhotonPlayer player { get { return localPlayer; } }
     public static PhotonPlayer[] playerList { get { return currentRoom != null ? currentRoom.Players.ToArray() : new[] { localPlayer }; } }
-    public static PhotonPlayer[] otherPlayers { get { return playerList.Where(p => p != localPlayer).ToArray(); } }
-    public static bool isMasterClient { get { return isOfflineMode || (currentRoom != null && currentRoom.masterClientId == localPlayer.ID); } }
 
     public static string playerName
     {
@@ -213,8 +208,7 @@ public static class PhotonNetwork
         localPlayer = new PhotonPlayer(true, -1, string.Empty);
     }
 
-    // Like PUN's SendMonoMessage: every MonoBehaviour that has the method gets it (one without parameters
-    // is called without the argument, as Unity's SendMessage does).
+    // Like PUN's SendMonoMessage: to every MonoBehaviour that has the method (with or without the argument).
     internal static void SendMonoMessage(string methodName, params object[] args)
     {
         foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>())

@@ -10,7 +10,7 @@ public class RoomOptions
     public string[] customRoomPropertiesForLobby = new string[0];
 }
 
-public enum LobbyType : byte { Default = 0, SqlLobby = 2, AsyncRandomLobby = 3 }
+public enum LobbyType : byte { Default = 0 }
 
 public class TypedLobby
 {
@@ -19,7 +19,6 @@ public class TypedLobby
     public static readonly TypedLobby Default = new TypedLobby();
 
     public TypedLobby() { Name = string.Empty; Type = LobbyType.Default; }
-    public TypedLobby(string name, LobbyType type) { Name = name; Type = type; }
 }
 
 public class RaiseEventOptions

@@ -8,16 +8,12 @@ namespace UnityEngine
     {
         public static int width => 1920;
         public static int height => 1080;
-        public static float dpi => 96;
-        public static bool fullScreen = true;
     }
 
     public class Camera : Behaviour
     {
         public bool orthographic;
-        public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000, depth;
-        public int cullingMask = -1;
-        public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0);
+        public float orthographicSize = 5, fieldOfView = 60, nearClipPlane = 0.3f;
         public Rect rect = new Rect(0, 0, 1, 1); // viewport rect
         float? aspectSet;
 
@@ -30,19 +26,14 @@ namespace UnityEngine
                 return cams.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cams.FirstOrDefault();
             }
         }
-        public static Camera current => main;
         public static Camera[] allCameras => Host.SceneComponents<Camera>().Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
 
         public Rect pixelRect
         {
             get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); }
             set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         }
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
         public float aspect { get => aspectSet ?? (pixelRect.height > 0 ? pixelRect.width / pixelRect.height : 1); set => aspectSet = value; }
-        public void ResetAspect() { aspectSet = null; }
 
         // Viewport (0..1) to the camera-space point at depth z (camera looks along +z).
         Vector3 ViewportToLocal(float vx, float vy, float z)

@@ -13,14 +13,6 @@ namespace UnityEngine
         public Rigidbody attachedRigidbody => gameObject.GetComponentInParent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal virtual Box3 Box => new Box3 { c = transform.position, u = new[] { Vector3.right, Vector3.up, Vector3.forward }, e = new float[3] };
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            hitInfo = default(RaycastHit);
-            float t; Vector3 n;
-            if (!Physics.RayBox(ray.origin, ray.direction, Box, out t, out n) || t > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(t), normal = n, distance = t, collider = this };
-            return true;
-        }
     }
 
     public class BoxCollider : Collider
@@ -54,16 +46,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public RigidbodyConstraints constraints;
-        public bool isKinematic;
-        public bool useGravity = true;
-        public bool detectCollisions = true;
-        public bool freezeRotation { get => (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; set => constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-        public float mass = 1, drag, angularDrag = 0.05f;
-        public Vector3 velocity, angularVelocity;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
     }
 
     public struct RaycastHit
@@ -72,13 +54,11 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public struct LayerMask
     {
         int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask m) => m.m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
 
@@ -87,7 +67,6 @@ namespace UnityEngine
         static string[] NewTable() { string[] t = new string[32]; builtIn.CopyTo(t, 0); return t; }
         internal static void Reset() { layers = NewTable(); }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layers[layer] ?? "" : "";
         // A name not yet known takes the next free user layer (8..31), as the project's layer settings hold it.
         public static int NameToLayer(string name)
         {
@@ -108,20 +87,12 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = -1;
+        public const int DefaultRaycastLayers = ~4;
         public static bool queriesHitTriggers = true;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, direction, maxDistance, layerMask, q, out _);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-            => Cast(origin, direction, maxDistance, layerMask, q, out hitInfo);
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
-            => Cast(ray.origin, ray.direction, maxDistance, layerMask, q, out _);
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
             => Cast(ray.origin, ray.direction, maxDistance, layerMask, q, out hitInfo);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-            => Hits(ray.origin, ray.direction, maxDistance, layerMask, QueryTriggerInteraction.UseGlobal).ToArray();
 
         static IEnumerable<RaycastHit> Hits(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction q)
         {

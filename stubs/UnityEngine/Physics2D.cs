@@ -28,8 +28,6 @@ namespace UnityEngine
         // Touching counts (no strict overlap needed); as in Unity, a contact needs a Rigidbody2D on one side.
         public bool IsTouchingLayers(int layerMask = Physics2D.AllLayers)
             => Live && Host.SceneComponents<Collider2D>().Any(o => (layerMask & (1 << o.gameObject.layer)) != 0 && Physics2D.Touching(this, o));
-        public bool IsTouching(Collider2D other) => Live && other != null && Physics2D.Touching(this, other);
-        public bool OverlapPoint(Vector2 p) => Physics2D.Inside(Box, p);
     }
 
     public class BoxCollider2D : Collider2D
@@ -52,15 +50,8 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public bool isKinematic;
-        public bool simulated = true;
         public bool freezeRotation;
         public bool fixedAngle { get => freezeRotation; set => freezeRotation = value; }
-        public float gravityScale = 1, mass = 1, drag, angularDrag = 0.05f, angularVelocity;
-        public Vector2 velocity;
-        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        public float rotation { get => transform.eulerAngles.z; set { Vector3 e = transform.eulerAngles; transform.eulerAngles = new Vector3(e.x, e.y, value); } }
-        public void MovePosition(Vector2 p) => position = p;
-        public void MoveRotation(float angle) => rotation = angle;
     }
 
     public struct RaycastHit2D
@@ -69,16 +60,13 @@ namespace UnityEngine
         public float distance, fraction;
         public Collider2D collider;
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
     }
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4, DefaultRaycastLayers = ~4, AllLayers = -1;
+        public const int DefaultRaycastLayers = ~4, AllLayers = -1;
         public static bool queriesStartInColliders = true, queriesHitTriggers = true;
-        public static bool raycastsStartInColliders { get => queriesStartInColliders; set => queriesStartInColliders = value; }
-        public static bool raycastsHitTriggers { get => queriesHitTriggers; set => queriesHitTriggers = value; }
         public static Vector2 gravity = new Vector2(0, -9.81f);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)

@@ -7,7 +7,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public class Texture : Object
     {
@@ -51,21 +51,7 @@ namespace UnityEngine
 
         static byte B(float v) { return (byte)Math.Round((v < 0 ? 0 : v > 1 ? 1 : v) * 255f); }
 
-        public Color[] GetPixels()
-        {
-            Color[] r = new Color[w * h];
-            for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) r[y * w + x] = GetPixel(x, y);
-            return r;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != w * h) throw new ArgumentException("SetPixels: array size does not match the texture");
-            for (int y = 0; y < h; y++) for (int x = 0; x < w; x++) SetPixel(x, y, colors[y * w + x]);
-        }
-
         public void Apply() { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
 
         // Copies from the screen, which here is blank: opaque black wherever the rect covers the screen.
         public void ReadPixels(Rect source, int destX, int destY)
@@ -236,7 +222,5 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = new Color(1, 1, 1, 1);
-        public bool flipX;
     }
 }
