@@ -6,20 +6,14 @@ namespace UnityEngine
 {
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    /// <summary>Anything the player loop waits on until keepWaiting turns false (WWW, custom yields).</summary>
+    /// <summary>Anything the player loop waits on until keepWaiting turns false (WWW).</summary>
     public interface IYieldWait { bool keepWaiting { get; } }
-
-    public abstract class CustomYieldInstruction : IYieldWait
-    {
-        public abstract bool keepWaiting { get; }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -29,9 +23,7 @@ namespace UnityEngine
         internal float resumeTime;
         internal int resumeFrame;
         internal bool done;
-        internal string methodName, invokeName;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-        internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
     }
 }

@@ -69,7 +69,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in components) if (c is T r && !c.destroyed) return r; return default(T); }
         public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
-        public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
 
         IEnumerable<GameObject> Tree(bool includeInactive)
@@ -120,10 +119,6 @@ namespace UnityEngine
             }
             return Host.SceneObjects().FirstOrDefault(g => g.name == name);
         }
-
-        public static GameObject FindWithTag(string tag) { return Host.SceneObjects().FirstOrDefault(g => g.tag == tag); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-        public static GameObject[] FindGameObjectsWithTag(string tag) { return Host.SceneObjects().Where(g => g.tag == tag).ToArray(); }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -25,7 +25,6 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by scripts; Unity logs them and carries on, and so does the host.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
         public static string ActiveScene { get; private set; }
-        internal static Coroutine CurrentCoroutine { get; private set; }
 
         /// <summary>The folder holding dataPath, persistentDataPath and temporaryCachePath (setting SME_DATA_ROOT).</summary>
         public static string DataRoot
@@ -108,7 +107,6 @@ namespace UnityEngine
                 Time.scaledTime += Time.deltaTime;
                 Send("FixedUpdate");
                 OnPhysicsStep();
-                Resume(c => c.waitingOn is WaitForFixedUpdate);
             }
             RunStarts();
             Send("Update");
@@ -194,8 +192,6 @@ namespace UnityEngine
 
         static void Advance(Coroutine c)
         {
-            Coroutine outer = CurrentCoroutine;
-            CurrentCoroutine = c;
             try
             {
                 while (c.stack.Count > 0 && !c.done)
@@ -216,7 +212,6 @@ namespace UnityEngine
             }
             finally
             {
-                CurrentCoroutine = outer;
                 if (c.done) coroutines.Remove(c);
             }
         }
@@ -231,11 +226,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToList())
                 if (c.owner == (object)owner && which(c)) { c.done = true; coroutines.Remove(c); }
-        }
-
-        internal static bool HasCoroutine(MonoBehaviour owner, Func<Coroutine, bool> which)
-        {
-            return coroutines.Any(c => c.owner == (object)owner && !c.done && which(c));
         }
 
         // ---- objects in the scene ----

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public static void Destroy(Object obj, float t = 0f) { Host.DestroyLater(obj, t); }
-        public static void DestroyImmediate(Object obj) { Host.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj) { Host.KeepOnLoad(obj); }
 
         public static Object Instantiate(Object original) { return Host.Clone(original, null, null, null, false); }
@@ -44,8 +43,6 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Find(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return Find(type).FirstOrDefault(); }
-        public static Object[] FindObjectsOfType(Type type) { return Find(type).ToArray(); }
 
         static IEnumerable<Object> Find(Type type)
         {

@@ -9,11 +9,8 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static float deltaTime { get { return fixedDeltaTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float time { get { return scaledTime; } }
-        public static float fixedTime { get { return scaledTime; } }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return scaledTime; } }
         public static int frameCount { get { return frames; } }
     }
 }
