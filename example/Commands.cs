@@ -77,6 +77,12 @@ namespace Example
             {
                 return "Error: " + e.Message;
             }
+            catch (Exception e)
+            {
+                // A script's exception is logged and the game goes on, as in Unity.
+                Host.Exceptions.Add(e is TargetInvocationException t ? t.InnerException : e);
+                return "Exception: " + (e is TargetInvocationException ti ? ti.InnerException : e);
+            }
         }
 
         static string[] Split(string line)

@@ -36,9 +36,7 @@ namespace Example
             advanced.moveGizmoPrefab = GizmoPrefab("MoveGizmo", editor.axisLayer);
             advanced.rotateGizmoPrefab = GizmoPrefab("RotateGizmo", editor.axisLayer);
 
-            Piece("Cube", 1, 1, 1);
-            Piece("Long", 2, 1, 1);
-            Piece("Tall", 1, 2, 1);
+            Pieces();
 
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
@@ -47,7 +45,7 @@ namespace Example
             cam.AddComponent<MapEditorCamera>();
 
             EventSystem();
-            BuildUI();
+            BuildUI<MapEditorUIManager>();
         }
 
         static GameObject GridPrefab(SnappyMapEditor editor)
@@ -57,7 +55,7 @@ namespace Example
             return Prefab(grid);
         }
 
-        static GameObject GizmoPrefab(string name, string axisLayer)
+        internal static GameObject GizmoPrefab(string name, string axisLayer)
         {
             GameObject root = Obj(name);
             Handle(root, "X", AxisComponent.Axis.X, new Vector3(0.5f, 0f, 0f), new Vector3(1f, 0.1f, 0.1f), axisLayer);
@@ -75,6 +73,14 @@ namespace Example
             h.AddComponent<AxisComponent>().axis = axis;
         }
 
+        /// <summary>The pieces of the "Blocks" group (the menus and play scene load the same).</summary>
+        internal static void Pieces()
+        {
+            Piece("Cube", 1, 1, 1);
+            Piece("Long", 2, 1, 1);
+            Piece("Tall", 1, 2, 1);
+        }
+
         /// <summary>A blank piece of the given grid size, registered under Resources/Blocks as its prefab file.</summary>
         static void Piece(string name, int x, int y, int z)
         {
@@ -86,10 +92,10 @@ namespace Example
             Host.RegisterResource(PrefabGroupName + "/" + name, Prefab(piece));
         }
 
-        static void BuildUI()
+        internal static void BuildUI<T>() where T : MapEditorUIManager
         {
             GameObject canvas = Obj("Canvas", null, typeof(RectTransform));
-            MapEditorUIManager ui = canvas.AddComponent<MapEditorUIManager>();
+            MapEditorUIManager ui = canvas.AddComponent<T>();
             Transform c = canvas.transform;
 
             ui.objectsPanel = Panel("ObjectsPanel", c, false);

@@ -5,11 +5,17 @@ namespace Example
 {
     public static class Scenes
     {
-        public static readonly string[] Names = { "SME_MapEditor" };
+        public static readonly string[] Names = { "SME_MapEditor", "SME_MapEditor2D", "SME_MainMenu", "SME_PlayScene", "SME_MainMenu2D", "SME_PlayScene2D", "Game" };
 
         public static void RegisterAll()
         {
             Host.RegisterScene("SME_MapEditor", MapEditorScene.Build);
+            Host.RegisterScene("SME_MapEditor2D", MapEditor2DScene.Build);
+            Host.RegisterScene("SME_MainMenu", MenuScenes.MainMenu);
+            Host.RegisterScene("SME_PlayScene", MenuScenes.PlayScene);
+            Host.RegisterScene("SME_MainMenu2D", MenuScenes.MainMenu2D);
+            Host.RegisterScene("SME_PlayScene2D", MenuScenes.PlayScene2D);
+            Host.RegisterScene("Game", GameScene.Build);
         }
     }
 }

@@ -100,6 +100,7 @@ public class GameUpdater : MonoBehaviour
         {
             MultiplayerHandler.Instance.LevelFiles.Add(file.Split('|')[0]);
         }
+        SnappyMapEditor.Instance.mapDirectoryBuild = LevelsFolder;
         SnappyMapEditor.Instance.mapManager.LoadMapsFromBuildDirectory();
         CheckUserGameData();
         MultiplayerHandler.Instance.UpdateComplete();
@@ -207,7 +208,7 @@ public class GameUpdater : MonoBehaviour
 
             if(UserGameData.Count > MultiplayerHandler.Instance.LevelFiles.Count)
             {
-                var toRemove = UserGameData.Select(a => a.levelName).Except(MultiplayerHandler.Instance.LevelFiles);
+                var toRemove = UserGameData.Select(a => a.levelName).Except(MultiplayerHandler.Instance.LevelFiles).ToList();
                 foreach(var level in toRemove)
                 {
                     var levelToRemove = level;

@@ -31,6 +31,7 @@ namespace SME
 
         public void MapEditor()
         {
+            Application.LoadLevel("SME_MapEditor");
         }
 
         public void MapSelector()
@@ -101,6 +102,7 @@ namespace SME
             // Only the name is stored under the "SME_MapName" key, so whatever reads it must look
             // the map up by name.
             PlayerPrefs.SetString("SME_MapName", maps[mapIndex].GetName());
+            Application.LoadLevel("SME_PlayScene");
         }
 
         private void PopulateMapInfo(Map m)

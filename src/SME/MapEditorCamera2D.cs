@@ -34,7 +34,7 @@ namespace SME {
 			_camera.orthographic = true;
 
 			if(useGridSizeForBounds) {
-				while(Singleton<Grid>.Instance == null) {
+				while(Singleton<Grid2D>.Instance == null) {
 					yield return new WaitForEndOfFrame();
 				}
 				UseGridSizeForBounds();

@@ -56,6 +56,7 @@ namespace SME
 
         public void MainMenu()
         {
+            Application.LoadLevel("SME_MainMenu");
         }
 
         public void Resume()

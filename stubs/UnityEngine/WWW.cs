@@ -1,6 +1,8 @@
-// Stand-in for Unity's WWW: a real HTTP GET on a background task (HttpClient honours the standard
-// http_proxy variable); `yield return www` waits until it is done.
+// Stand-in for Unity's WWW: a real HTTP GET on a background task, through the proxy the standard
+// http_proxy variable names (read for each request); `yield return www` waits until it is done.
 using System;
+using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -10,8 +12,11 @@ namespace UnityEngine
 {
     public class WWW : IDisposable, IYieldWait
     {
-        static readonly HttpClient client = new HttpClient();
+        static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
+        // One client per proxy setting, so a proxy set after the first request is honoured.
+        static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        readonly Task request;
         volatile bool done;
         byte[] data;
         string failure;
@@ -21,7 +26,8 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            Task.Run(async () =>
+            HttpClient client = Client(Environment.GetEnvironmentVariable("http_proxy") ?? "");
+            request = Task.Run(async () =>
             {
                 try
                 {
@@ -36,8 +42,16 @@ namespace UnityEngine
             });
         }
 
+        static HttpClient Client(string proxy)
+        {
+            if (!clients.TryGetValue(proxy, out HttpClient client))
+                clients[proxy] = client = new HttpClient(new HttpClientHandler { UseProxy = proxy != "", Proxy = proxy != "" ? new WebProxy(proxy) : null }) { Timeout = timeout };
+            return client;
+        }
+
         public bool isDone { get { return done; } }
-        public bool keepWaiting { get { return !done; } }
+        // Frames run far faster than real time: the player loop's check waits (bounded) for the request.
+        public bool keepWaiting { get { request.Wait(timeout); return !done; } }
         public float progress { get { return done ? 1f : 0f; } }
         public string error { get { return done ? failure : null; } }
         public byte[] bytes { get { Ready(); return data; } }
