@@ -22,6 +22,7 @@ namespace Example
             SnappyMapEditor editor = hub.AddComponent<SnappyMapEditor>();
             editor.mapManager = hub.AddComponent<MapManager2D>();
             editor.prefabManager = hub.AddComponent<PrefabManager>();
+            // SnappyMapEditor.Start sets a placement method on both controllers.
             editor.simpleObjectPlacementController = hub.AddComponent<SimpleObjectPlacementController2D>();
             editor.advancedObjectPlacementController = hub.AddComponent<AdvancedObjectPlacementController>();
             PrefabGroup pieces = new PrefabGroup(PiecesGroup);
@@ -57,8 +58,8 @@ namespace Example
             handler.ButtonGroup = Panel("ButtonGroup", c, false);
             handler.SwitchCharacterButton = Button("SwitchCharacter", c, handler, "SwitchCharacterPressed");
             handler.SwitchCharacterButton.gameObject.SetActive(false);
-            handler.SwitchCharacterFireboy = Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero);
-            handler.SwitchCharacterWatergirl = Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero);
+            handler.SwitchCharacterFireboy = Art();
+            handler.SwitchCharacterWatergirl = Art();
             handler.ScoreLabel = Text("ScoreLabel", c);
             handler.PeerNameLabel = Text("PeerNameLabel", c);
 
@@ -112,8 +113,8 @@ namespace Example
         {
             GameObject g = Obj(name, null, typeof(Rigidbody2D), typeof(BoxCollider2D));
             if (peer) g.AddComponent<CorgiControllerMultiplayer>();
-            else g.AddComponent<CorgiController>().gameObject.AddComponent<CharacterBehavior>();
-            Obj("Head", g.transform, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0f, 0.5f, 0f);
+            else { g.AddComponent<CorgiController>(); g.AddComponent<CharacterBehavior>(); }
+            Obj("Head", g.transform, typeof(SpriteRenderer));
             Obj("Body", g.transform, typeof(SpriteRenderer));
             return Prefab(g);
         }
@@ -127,7 +128,8 @@ namespace Example
             Piece("Floor", "Ground").AddComponent<BoxCollider2D>().size = new Vector2(4f, 1f);
             foreach (string color in new[] { "Red", "Blue" })
             {
-                // A lever opens the door of its colour; both gates open finish the level.
+                // A lever opens the door of its colour (its open place: Door_<colour>_Active); the level
+                // is done when both gates are open.
                 GameObject lever = Piece(color + "Lever", "Lever_" + color);
                 lever.AddComponent<BoxCollider2D>().isTrigger = true;
                 Animation animation = lever.AddComponent<Animation>();
@@ -138,14 +140,16 @@ namespace Example
                 GameObject door = Piece(color + "Door", "Door_" + color);
                 door.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
                 TriggerableBlockController block = door.AddComponent<TriggerableBlockController>();
-                block.activeSprite = Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero);
-                block.passiveSprite = Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero);
+                block.activeSprite = Art();
+                block.passiveSprite = Art();
                 Obj("Sprite", door.transform, typeof(SpriteRenderer));
                 Obj("Door_" + color + "_Active", door.transform.parent).transform.localPosition = new Vector3(0f, 2f, 0f);
 
                 Piece(color + "Gate", "Gate_" + color).AddComponent<BoxCollider2D>().isTrigger = true;
             }
         }
+
+        static Sprite Art() { return Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero); }
 
         /// <summary>A piece prefab holding one working part; returns the part.</summary>
         static GameObject Piece(string name, string part)
