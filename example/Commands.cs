@@ -29,6 +29,13 @@ namespace Example
   where NAME               print where the named object is on the screen (for mouse commands)
   app focus | app blur     the application gains or loses focus
   scene NAME               load a scene
+  peer open NAME LEVEL     a second player NAME opens a room for LEVEL (0-based) and waits in it (Photon stand-in)
+  peer join NAME           a second player NAME joins this side's room
+  peer send KIND ARGS      the second player sends a message made with PeerMessage.Serialize; KIND ARGS:
+                             data X Y TIME [SCALEX] | object NAME X Y | action TYPE TEXT | level TYPE [N] | raw HEX
+                             (TYPE: an ActionMessageType or LevelMessageType name, e.g. GateOpened, Ready)
+  peer leave               the second player leaves
+  peer sent                what this side sent since the last 'peer sent' (a run of data messages on one line)
   quit";
 
         public string Execute(string line)
@@ -70,6 +77,7 @@ namespace Example
                     case "where": return Show(Camera.main.WorldToScreenPoint(Find(w[1]).transform.position));
                     case "app": Host.SendApplicationFocus(w[1] == "focus"); Host.RunFrame(); return null;
                     case "scene": Host.LoadScene(w[1]); Host.RunFrame(); return null;
+                    case "peer": return Peer(w);
                     default: return "Unknown command " + w[0] + ". Type 'help'.";
                 }
             }
@@ -82,6 +90,72 @@ namespace Example
                 // A script's exception is logged and the game goes on, as in Unity.
                 Host.Exceptions.Add(e is TargetInvocationException t ? t.InnerException : e);
                 return "Exception: " + (e is TargetInvocationException ti ? ti.InnerException : e);
+            }
+        }
+
+        // The second player, played through the Photon stand-in's host side (PhotonHost).
+        PhotonPlayer peer;
+        int sentShown;
+
+        string Peer(string[] w)
+        {
+            switch (w[1])
+            {
+                case "open":
+                    peer = PhotonHost.OpenRoom(w[2], new RoomOptions { maxPlayers = 2, customRoomProperties = new ExitGames.Client.Photon.Hashtable { { "l", int.Parse(w[3]) } }, customRoomPropertiesForLobby = new[] { "l" } });
+                    break;
+                case "join":
+                    peer = PhotonHost.JoinPlayer(w[2]);
+                    Host.RunFrame();
+                    Room room = PhotonNetwork.room;
+                    return w[2] + " joined " + room + ", lobby properties: " + string.Join(", ", room.propertiesListedInLobby.Select(k => k + "=" + room.customProperties[k]));
+                case "leave": PhotonHost.RemovePlayer(peer); break;
+                case "send": PhotonHost.RaiseEvent(peer, 0, w[2] == "raw" ? System.Convert.FromHexString(w[3]) : Message(w.Skip(2).ToArray()).Serialize()); break;
+                case "sent":
+                    List<string> lines = new List<string>();
+                    int data = 0;
+                    foreach (PhotonHost.SentEvent e in PhotonHost.SentEvents.Skip(sentShown))
+                    {
+                        PeerMessage m = PeerMessage.Deserialize((byte[])e.Content);
+                        data = m.messageType == PeerMessageType.Data ? data + 1 : 0;
+                        if (data > 1) lines[lines.Count - 1] = data + " data messages, the last: " + Describe(m);
+                        else lines.Add(Describe(m));
+                    }
+                    sentShown = PhotonHost.SentEvents.Count;
+                    return lines.Count == 0 ? "(nothing)" : string.Join("\n", lines);
+                default: return "Unknown command peer " + w[1] + ". Type 'help'.";
+            }
+            Host.RunFrame();
+            return null;
+        }
+
+        static PeerMessage Message(string[] a)
+        {
+            switch (a[0])
+            {
+                case "data": return new PeerMessage(PeerMessageType.Data) { peerPosition = new Vector3(F(a[1]), F(a[2]), 0f), Time = F(a[3]), peerScaleX = a.Length > 4 ? F(a[4]) : 1f, isPeerGrounded = true };
+                case "object": return new PeerMessage(PeerMessageType.Object) { objectMessage = new MovingObjectMessage(a[1], new Vector3(F(a[2]), F(a[3]), 0f)) };
+                case "action": return new PeerMessage(PeerMessageType.Action) { actionMessage = new ActionMessage(Code(typeof(ActionMessageType), a[1]), a[2]) };
+                case "level": return new PeerMessage(PeerMessageType.Level) { levelMessage = new LevelMessage(Code(typeof(LevelMessageType), a[1]), a.Length > 2 ? byte.Parse(a[2]) : (byte)0) };
+                default: throw new ArgumentException("Unknown message kind " + a[0]);
+            }
+        }
+
+        static byte Code(Type type, string name)
+        {
+            return (byte)(type.GetField(name) ?? throw new ArgumentException(type.Name + " has no " + name)).GetValue(null);
+        }
+
+        // A sent message in the words 'peer send' takes.
+        static string Describe(PeerMessage m)
+        {
+            string Name(Type type, byte code) { return type.GetFields().FirstOrDefault(f => (byte)f.GetValue(null) == code)?.Name ?? code.ToString(); }
+            switch (m.messageType)
+            {
+                case PeerMessageType.Data: return "data " + Show(m.peerPosition.x) + " " + Show(m.peerPosition.y) + " " + Show(m.Time) + " " + Show(m.peerScaleX);
+                case PeerMessageType.Object: return "object " + m.objectMessage.Name + " " + Show(m.objectMessage.Position.x) + " " + Show(m.objectMessage.Position.y);
+                case PeerMessageType.Action: return "action " + Name(typeof(ActionMessageType), m.actionMessage.messagetype) + " " + m.actionMessage.message;
+                default: return "level " + Name(typeof(LevelMessageType), m.levelMessage.messagetype) + " " + m.levelMessage.message;
             }
         }
 
@@ -159,7 +233,7 @@ namespace Example
             else
             {
                 int dot = name.LastIndexOf('.');
-                object owner = Evaluate(name.Substring(0, dot));
+                object owner = Holder(Evaluate(name.Substring(0, dot)), name.Substring(dot + 1));
                 MemberInfo member = Member(owner.GetType(), name.Substring(dot + 1));
                 if (member is FieldInfo f) f.SetValue(owner, Convert(value, f.FieldType));
                 else ((PropertyInfo)member).SetValue(owner, Convert(value, ((PropertyInfo)member).PropertyType));
@@ -176,9 +250,7 @@ namespace Example
             foreach (string part in parts.Skip(1))
             {
                 if (value == null) throw new ArgumentException(path + ": null before " + part);
-                // On an object, a member it lacks is looked up on its components.
-                if (value is GameObject go && Find(go.GetType(), part) == null)
-                    value = go.GetComponents<Component>().FirstOrDefault(c => Find(c.GetType(), part) != null) ?? value;
+                value = Holder(value, part);
                 MemberInfo member = Member(value.GetType(), part);
                 value = member is FieldInfo f ? f.GetValue(value) : ((PropertyInfo)member).GetValue(value);
             }
@@ -194,6 +266,14 @@ namespace Example
                 if (m != null) return m;
             }
             return null;
+        }
+
+        /// <summary>On an object, a member it lacks is looked up on its components.</summary>
+        static object Holder(object value, string member)
+        {
+            if (value is GameObject go && Find(go.GetType(), member) == null)
+                return go.GetComponents<Component>().FirstOrDefault(c => Find(c.GetType(), member) != null) ?? value;
+            return value;
         }
 
         static MemberInfo Member(Type type, string name)

@@ -58,8 +58,8 @@ namespace Example
             handler.ButtonGroup = Panel("ButtonGroup", c, false);
             handler.SwitchCharacterButton = Button("SwitchCharacter", c, handler, "SwitchCharacterPressed");
             handler.SwitchCharacterButton.gameObject.SetActive(false);
-            handler.SwitchCharacterFireboy = Art();
-            handler.SwitchCharacterWatergirl = Art();
+            handler.SwitchCharacterFireboy = Art("SwitchFireboy");
+            handler.SwitchCharacterWatergirl = Art("SwitchWatergirl");
             handler.ScoreLabel = Text("ScoreLabel", c);
             handler.PeerNameLabel = Text("PeerNameLabel", c);
 
@@ -96,15 +96,18 @@ namespace Example
             levels.GameCompleteSplash = Panel("GameCompleteSplash", c, false);
             Button("BackToMenu", levels.GameCompleteSplash.transform, handler, "DisconnectFromGame");
 
-            canvas.AddComponent<GUIManager>().PauseScreen = Panel("PauseScreen", c, false);
+            // The scene was saved with the pause screen open; MultiplayerHandler.Awake closes it.
+            canvas.AddComponent<GUIManager>().PauseScreen = Panel("PauseScreen", c);
         }
 
-        /// <summary>A splash whose two buttons vote yes and no (PlayerVote).</summary>
+        /// <summary>A splash whose two buttons vote yes and no (PlayerVote), and a button back to the main menu.</summary>
         static GameObject Splash(string name, Transform parent, MultiplayerHandler handler, string yes, string no)
         {
             GameObject splash = Panel(name, parent, false);
             Button(yes, splash.transform).onClick.AddPersistentListener(handler, "PlayerVote", "True");
             Button(no, splash.transform).onClick.AddPersistentListener(handler, "PlayerVote", "False");
+            // Alone a "no" vote stays pending (PlayerVote); this button leaves for the main menu.
+            Button("BackToMenu", splash.transform, handler, "DisconnectFromGame");
             return splash;
         }
 
@@ -140,16 +143,16 @@ namespace Example
                 GameObject door = Piece(color + "Door", "Door_" + color);
                 door.AddComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
                 TriggerableBlockController block = door.AddComponent<TriggerableBlockController>();
-                block.activeSprite = Art();
-                block.passiveSprite = Art();
-                Obj("Sprite", door.transform, typeof(SpriteRenderer));
+                block.activeSprite = Art("DoorOpen");
+                block.passiveSprite = Art("DoorShut");
+                Obj("Sprite", door.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sprite = block.passiveSprite;
                 Obj("Door_" + color + "_Active", door.transform.parent).transform.localPosition = new Vector3(0f, 2f, 0f);
 
                 Piece(color + "Gate", "Gate_" + color).AddComponent<BoxCollider2D>().isTrigger = true;
             }
         }
 
-        static Sprite Art() { return Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero); }
+        static Sprite Art(string name) { Sprite s = Sprite.Create(Blank(), new Rect(0, 0, 8, 8), Vector2.zero); s.name = name; return s; }
 
         /// <summary>A piece prefab holding one working part; returns the part.</summary>
         static GameObject Piece(string name, string part)

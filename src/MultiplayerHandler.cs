@@ -420,6 +420,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
                 messageToSend.peerPosition = position;
                 messageToSend.isPeerGrounded = state.IsGrounded;
                 messageToSend.peerScaleX = scaleX;
+                messageToSend.Time = UnityEngine.Time.time;
                 SendData(messageToSend);
             }
             waitCount++;

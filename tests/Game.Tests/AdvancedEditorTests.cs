@@ -88,6 +88,9 @@ namespace Game.Tests
             play.Do("call MapEditorUIManager.ConfirmPrefabGroup", "call MapEditorUIManager.ShowControls");
             Assert.Equal("True", play.Do("print MapEditorUIManager.objectsPanel.activeSelf"));
             Assert.Equal("True", play.Do("print MapEditorUIManager.controlsPanel.activeSelf"));
+
+            play.Do("call MapEditorUIManager.MainMenu");
+            Assert.Equal("SME_MainMenu", Host.ActiveScene);
         }
 
         [Fact]
