@@ -3,52 +3,32 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
-using System.Text.RegularExpressions;
 using MoreMountains.CorgiEngine;
 using SME;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-#pragma warning disable SYSLIB0011 // the game's user data file is a BinaryFormatter file
-
 namespace Game.Tests
 {
-    public class GameStartTests : IDisposable
+    public class GameStartTests : GameTest
     {
-        static readonly string Levels = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../example/levels"));
         readonly string served = Path.Combine(Path.GetTempPath(), "sme-tests", Guid.NewGuid().ToString("N"));
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-        UpdateServer server;
-        Play play;
 
-        MultiplayerHandler Handler { get { return MultiplayerHandler.Instance; } }
         string LevelsFolder { get { return Path.Combine(Application.persistentDataPath, "levels"); } }
 
         public GameStartTests()
         {
             Directory.CreateDirectory(served);
             foreach (string file in Directory.GetFiles(Levels)) File.Copy(file, Path.Combine(served, Path.GetFileName(file)));
-            Console.SetOut(log);
         }
 
-        public void Dispose()
-        {
-            Console.SetOut(console);
-            server.Dispose();
-            Environment.SetEnvironmentVariable("http_proxy", null);
-        }
-
-        // The game starts with the proxy pointing its update URLs at the server (the stand-in by default).
+        // The game starts with its update URLs answered by the server (the stand-in by default).
         void Start(UpdateServer answering = null)
         {
             server = answering ?? new UpdateServer(served);
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
-            PhotonHost.Reset();
-            play = new Play("Game");
+            StartGame();
         }
 
         // The game started again on the same data folder, after the update of the last start.
@@ -61,26 +41,11 @@ namespace Game.Tests
             play.Do("frames 60");
         }
 
-        int Count(string text) { return Regex.Matches(log.ToString(), Regex.Escape(text)).Count; }
-
         string[] Downloaded() { return Directory.GetFiles(LevelsFolder).Select(Path.GetFileName).OrderBy(n => n).ToArray(); }
 
         static LevelData Level(string name, bool completed = false, int score = 0)
         {
             return new LevelData { levelName = name, isCompleted = completed, score = score };
-        }
-
-        // The user data file of an earlier start.
-        static void WriteUserData(params LevelData[] levels)
-        {
-            using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, "user.data")))
-                new BinaryFormatter().Serialize(file, levels.ToList());
-        }
-
-        static List<LevelData> ReadUserData()
-        {
-            using (FileStream file = File.OpenRead(Path.Combine(Application.persistentDataPath, "user.data")))
-                return (List<LevelData>)new BinaryFormatter().Deserialize(file);
         }
 
         static string Names(IEnumerable<LevelData> levels)

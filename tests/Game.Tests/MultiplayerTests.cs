@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
@@ -9,34 +7,17 @@ using Xunit;
 namespace Game.Tests
 {
     // The game online, the second player played through the Photon stand-in ('peer' commands).
-    public class MultiplayerTests : IDisposable
+    public class MultiplayerTests : GameTest
     {
-        static readonly string Levels = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../example/levels"));
-        readonly UpdateServer server = new UpdateServer(Levels);
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-        Play play;
-
-        MultiplayerHandler Handler { get { return MultiplayerHandler.Instance; } }
-
         public MultiplayerTests()
         {
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
-            Console.SetOut(log);
-            PhotonHost.Reset();
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(console);
-            server.Dispose();
-            Environment.SetEnvironmentVariable("http_proxy", null);
+            server = new UpdateServer(Levels);
         }
 
         // The game updated, on the online level screen.
         void Start()
         {
-            play = new Play("Game");
+            StartGame();
             play.Do("frames 60", "press Play");
         }
 
@@ -48,8 +29,6 @@ namespace Game.Tests
         }
 
         string Print(string path) { return play.Do("print " + path); }
-
-        int Count(string text) { return Regex.Matches(log.ToString(), Regex.Escape(text)).Count; }
 
         static PeerMessage[] SentData()
         {

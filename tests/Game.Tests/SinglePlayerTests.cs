@@ -1,41 +1,20 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 using Xunit;
-
-#pragma warning disable SYSLIB0011 // the game's user data file is a BinaryFormatter file
 
 namespace Game.Tests
 {
     // Single player in the game's scene, with the levels of example/levels served by the update server stand-in.
-    public class SinglePlayerTests : IDisposable
+    public class SinglePlayerTests : GameTest
     {
-        static readonly string Levels = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../example/levels"));
         const string OpenRedGate = "set MultiplayerHandler:MultiplayerHandler.RedGateOpened true";
         const string OpenBlueGate = "set MultiplayerHandler:MultiplayerHandler.BlueGateOpened true";
-        readonly StringWriter log = new StringWriter();
-        readonly TextWriter console = Console.Out;
-        readonly UpdateServer server = new UpdateServer(Levels);
-        readonly Play play;
-
-        MultiplayerHandler Handler { get { return MultiplayerHandler.Instance; } }
 
         public SinglePlayerTests()
         {
-            Console.SetOut(log);
-            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + server.Port);
-            PhotonHost.Reset();
-            play = new Play("Game");
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(console);
-            server.Dispose();
-            Environment.SetEnvironmentVariable("http_proxy", null);
+            server = new UpdateServer(Levels);
+            StartGame();
         }
 
         // The update runs, then PlaySingle and the level's button; the levels before it, and those
@@ -45,18 +24,10 @@ namespace Game.Tests
             int completed = Math.Max(level - 1, savedScores.Length);
             if (completed > 0)
             {
-                List<LevelData> data = new[] { "Level1.xml", "Level2.xml", "Level3.xml" }
-                    .Select((n, i) => new LevelData { levelName = n, isCompleted = i < completed, score = i < savedScores.Length ? savedScores[i] : 0 }).ToList();
-                using (FileStream file = File.Create(Path.Combine(Application.persistentDataPath, "user.data")))
-                    new BinaryFormatter().Serialize(file, data);
+                WriteUserData(new[] { "Level1.xml", "Level2.xml", "Level3.xml" }
+                    .Select((n, i) => new LevelData { levelName = n, isCompleted = i < completed, score = i < savedScores.Length ? savedScores[i] : 0 }).ToArray());
             }
             play.Do("frames 60", "press PlaySingle", "press " + level);
-        }
-
-        static List<LevelData> Saved()
-        {
-            using (FileStream file = File.OpenRead(Path.Combine(Application.persistentDataPath, "user.data")))
-                return (List<LevelData>)new BinaryFormatter().Deserialize(file);
         }
 
         string Print(string path) { return play.Do("print " + path); }
@@ -126,7 +97,7 @@ namespace Game.Tests
             Assert.Equal("198", Print("LevelScoreLabel:Text.text"));
             Assert.True(Logged("AdMob: interstitial ad requested"));
             Assert.Equal("True", Print("ContinueSplash.activeSelf"));
-            LevelData saved = Saved()[0];
+            LevelData saved = ReadUserData()[0];
             Assert.Equal("True 198", saved.isCompleted + " " + saved.score);
             play.Do("frames 60");
             Assert.True(Logged("PlayOneShot: LevelSuccess"));
@@ -148,7 +119,7 @@ namespace Game.Tests
 
             Assert.Equal("True False", Print("GameCompleteSplash.activeSelf") + " " + Print("ContinueSplash.activeSelf"));
             Assert.Equal("2", Print("MultiplayerHandler.currentLevel"));
-            Assert.True(Saved()[2].isCompleted);
+            Assert.True(ReadUserData()[2].isCompleted);
             Assert.Empty(Host.Exceptions);
 
             play.Do("press BackToMenu");
@@ -211,7 +182,7 @@ namespace Game.Tests
             play.Do("frames 300", OpenRedGate, OpenBlueGate);
 
             Assert.Equal("197", Print("LevelScoreLabel:Text.text"));
-            Assert.Equal(250, Saved()[0].score);
+            Assert.Equal(250, ReadUserData()[0].score);
             Assert.Equal(250, Handler.UserGameData[0].score);
         }
 
