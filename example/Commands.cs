@@ -70,7 +70,8 @@ namespace Example
                     case "focus": Field(w[1]).ActivateInputField(); Host.RunFrame(); return null;
                     case "blur": Field(w[1]).DeactivateInputField(); Host.RunFrame(); return null;
                     case "move":
-                        Find(w[1]).transform.position = new Vector3(F(w[2]), F(w[3]), w.Length > 4 ? F(w[4]) : Find(w[1]).transform.position.z);
+                        Transform moved = Find(w[1]).transform;
+                        moved.position = new Vector3(F(w[2]), F(w[3]), w.Length > 4 ? F(w[4]) : moved.position.z);
                         Host.RunFrame();
                         return null;
                     case "print": return Show(Evaluate(w[1]));
@@ -88,8 +89,9 @@ namespace Example
             catch (Exception e)
             {
                 // A script's exception is logged and the game goes on, as in Unity.
-                Host.Exceptions.Add(e is TargetInvocationException t ? t.InnerException : e);
-                return "Exception: " + (e is TargetInvocationException ti ? ti.InnerException : e);
+                Exception thrown = e is TargetInvocationException t ? t.InnerException : e;
+                Host.Exceptions.Add(thrown);
+                return "Exception: " + thrown;
             }
         }
 

@@ -13,7 +13,6 @@ public static class PhotonNetwork
     public static EventCallback OnEventCall;
 
     public static bool autoJoinLobby = true;
-    public static string gameVersion;
 
     internal static bool isConnected;
     internal static bool isOfflineMode;
@@ -63,7 +62,6 @@ public static class PhotonNetwork
             Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'.");
             return false;
         }
-        PhotonNetwork.gameVersion = gameVersion;
         if (!PhotonHost.ServerReachable)
         {
             SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
@@ -200,7 +198,6 @@ public static class PhotonNetwork
     {
         OnEventCall = null;
         autoJoinLobby = true;
-        gameVersion = null;
         isConnected = false;
         isOfflineMode = false;
         currentRoom = null;

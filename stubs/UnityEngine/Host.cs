@@ -33,7 +33,6 @@ namespace UnityEngine
             set { dataRoot = value; }
         }
 
-        static partial void OnBeforeFrame();
         static partial void OnAfterFrame();
         static partial void OnPhysicsStep();
         static partial void OnReset();
@@ -99,7 +98,6 @@ namespace UnityEngine
         public static void RunFrame()
         {
             if (pendingScene != null) LoadScene(pendingScene);
-            OnBeforeFrame();
             RunStarts();
             Time.unscaledTime += Time.fixedDeltaTime;
             if (Time.timeScale > 0f)

@@ -89,7 +89,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~4;
         public static bool queriesHitTriggers = true;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
             => Cast(ray.origin, ray.direction, maxDistance, layerMask, q, out hitInfo);
@@ -163,7 +162,7 @@ namespace UnityEngine
         internal const float Slop = 1e-4f; // float noise allowed when telling touching from overlapping
 
         static readonly Dictionary<(int, int), (Collider, Collider)> pairs = new Dictionary<(int, int), (Collider, Collider)>();
-        internal static void Reset() { pairs.Clear(); queriesHitTriggers = true; gravity = new Vector3(0, -9.81f, 0); }
+        internal static void Reset() { pairs.Clear(); queriesHitTriggers = true; }
 
         internal static void Step()
         {

@@ -56,8 +56,8 @@ namespace UnityEngine
 
     public struct RaycastHit2D
     {
-        public Vector2 point, normal, centroid;
-        public float distance, fraction;
+        public Vector2 point, normal;
+        public float distance;
         public Collider2D collider;
         public Transform transform => collider != null ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D h) => h.collider != null;
@@ -67,7 +67,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~4, AllLayers = -1;
         public static bool queriesStartInColliders = true, queriesHitTriggers = true;
-        public static Vector2 gravity = new Vector2(0, -9.81f);
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
         {
@@ -82,7 +81,7 @@ namespace UnityEngine
                 float t; Vector2 n;
                 if (!RayBox(origin, d, c.Box, out t, out n) || t > distance) continue;
                 if (best.collider == null || t < best.distance)
-                    best = new RaycastHit2D { collider = c, distance = t, point = origin + d * t, centroid = origin + d * t, normal = n, fraction = float.IsInfinity(distance) ? 0 : (distance > 0 ? t / distance : 0) };
+                    best = new RaycastHit2D { collider = c, distance = t, point = origin + d * t, normal = n };
             }
             return best;
         }
@@ -150,7 +149,7 @@ namespace UnityEngine
             => b.Live && CanContact(a, b) && Penetration(a.Box, b.Box) >= -Physics.Slop;
 
         static readonly Dictionary<(int, int), (Collider2D, Collider2D)> pairs = new Dictionary<(int, int), (Collider2D, Collider2D)>();
-        internal static void Reset() { pairs.Clear(); queriesStartInColliders = queriesHitTriggers = true; gravity = new Vector2(0, -9.81f); }
+        internal static void Reset() { pairs.Clear(); queriesStartInColliders = queriesHitTriggers = true; }
 
         internal static void Step()
         {
