@@ -2,7 +2,6 @@
 // update screen with GameUpdater, LevelController with the level screen and splashes, GameManager,
 // GUIManager, AdMobInterstitial, the map manager with the level pieces, the level starts and the
 // player and peer prefabs (blank art).
-using System.Collections.Generic;
 using MoreMountains.CorgiEngine;
 using ProgressBar;
 using SME;
@@ -18,16 +17,7 @@ namespace Example
 
         public static void Build()
         {
-            GameObject hub = Obj("SnappyMapEditor");
-            SnappyMapEditor editor = hub.AddComponent<SnappyMapEditor>();
-            editor.mapManager = hub.AddComponent<MapManager2D>();
-            editor.prefabManager = hub.AddComponent<PrefabManager>();
-            // SnappyMapEditor.Start sets a placement method on both controllers.
-            editor.simpleObjectPlacementController = hub.AddComponent<SimpleObjectPlacementController2D>();
-            editor.advancedObjectPlacementController = hub.AddComponent<AdvancedObjectPlacementController>();
-            PrefabGroup pieces = new PrefabGroup(PiecesGroup);
-            pieces.paths = new List<string> { "Resources/" + PiecesGroup };
-            editor.prefabGroups = new List<PrefabGroup> { pieces };
+            Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(PiecesGroup));
             LevelPieces();
 
             Obj("GameManager", null, typeof(GameManager));

@@ -1,7 +1,6 @@
 // SME_MapEditor2D as its scene file holds it: the editor hub with the 2D map manager and placement
 // controller, the orthographic camera with its gizmo camera, the same UI panels as SME_MapEditor wired
 // to MapEditorUIManager2D, and one prefab group of blank 2D pieces.
-using System.Collections.Generic;
 using SME;
 using UnityEngine;
 using static Example.Build;
@@ -14,27 +13,15 @@ namespace Example
 
         public static void Build()
         {
-            GameObject hub = Obj("SnappyMapEditor");
-            SnappyMapEditor editor = hub.AddComponent<SnappyMapEditor>();
-            MapManager2D mapManager = hub.AddComponent<MapManager2D>();
-            PrefabManager prefabManager = hub.AddComponent<PrefabManager>();
-            SimpleObjectPlacementController2D simple = hub.AddComponent<SimpleObjectPlacementController2D>();
-            // The only advanced controller there is (3D); SnappyMapEditor needs one for its methods.
-            AdvancedObjectPlacementController advanced = hub.AddComponent<AdvancedObjectPlacementController>();
-            hub.AddComponent<InputManager>();
-
-            PrefabGroup tiles = new PrefabGroup(PrefabGroupName);
-            tiles.paths = new List<string> { "Resources/" + PrefabGroupName };
-            editor.prefabGroups = new List<PrefabGroup> { tiles };
-            editor.mapManager = mapManager;
-            editor.prefabManager = prefabManager;
-            editor.simpleObjectPlacementController = simple;
-            editor.advancedObjectPlacementController = advanced;
+            // The advanced controller is the only one there is (3D).
+            SnappyMapEditor editor = Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(PrefabGroupName));
+            editor.gameObject.AddComponent<InputManager>();
+            AdvancedObjectPlacementController advanced = editor.advancedObjectPlacementController;
 
             GameObject grid = Obj("Grid2D", null, typeof(SpriteRenderer), typeof(Grid2D));
-            mapManager.gridPrefab = Prefab(grid);
-            mapManager.loadMapsFromBuildDirectory = false;
-            prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
+            editor.mapManager.gridPrefab = Prefab(grid);
+            editor.mapManager.loadMapsFromBuildDirectory = false;
+            editor.prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
             advanced.moveGizmoPrefab = MapEditorScene.GizmoPrefab("MoveGizmo", editor.axisLayer);
             advanced.rotateGizmoPrefab = MapEditorScene.GizmoPrefab("RotateGizmo", editor.axisLayer);
 

@@ -1,6 +1,5 @@
 // SME_MapEditor as its scene file holds it: the editor hub with its managers and controllers, the
 // camera, the UI panels wired to MapEditorUIManager, and one prefab group of blank pieces.
-using System.Collections.Generic;
 using SME;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,25 +13,13 @@ namespace Example
 
         public static void Build()
         {
-            GameObject hub = Obj("SnappyMapEditor");
-            SnappyMapEditor editor = hub.AddComponent<SnappyMapEditor>();
-            MapManager mapManager = hub.AddComponent<MapManager>();
-            PrefabManager prefabManager = hub.AddComponent<PrefabManager>();
-            SimpleObjectPlacementController simple = hub.AddComponent<SimpleObjectPlacementController>();
-            AdvancedObjectPlacementController advanced = hub.AddComponent<AdvancedObjectPlacementController>();
-            hub.AddComponent<InputManager>();
+            SnappyMapEditor editor = Hub<MapManager, SimpleObjectPlacementController>(Group(PrefabGroupName));
+            editor.gameObject.AddComponent<InputManager>();
+            AdvancedObjectPlacementController advanced = editor.advancedObjectPlacementController;
 
-            PrefabGroup blocks = new PrefabGroup(PrefabGroupName);
-            blocks.paths = new List<string> { "Resources/" + PrefabGroupName };
-            editor.prefabGroups = new List<PrefabGroup> { blocks };
-            editor.mapManager = mapManager;
-            editor.prefabManager = prefabManager;
-            editor.simpleObjectPlacementController = simple;
-            editor.advancedObjectPlacementController = advanced;
-
-            mapManager.gridPrefab = GridPrefab(editor);
-            mapManager.loadMapsFromBuildDirectory = false;
-            prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
+            editor.mapManager.gridPrefab = GridPrefab(editor);
+            editor.mapManager.loadMapsFromBuildDirectory = false;
+            editor.prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
             advanced.moveGizmoPrefab = GizmoPrefab("MoveGizmo", editor.axisLayer);
             advanced.rotateGizmoPrefab = GizmoPrefab("RotateGizmo", editor.axisLayer);
 

@@ -3,7 +3,6 @@
 // wired to MainMenu(2D) / PlayScene. The play scenes' group also holds blank pieces that react to play
 // mode and the sample players.
 using System;
-using System.Collections.Generic;
 using SME;
 using UnityEngine;
 using UnitySampleAssets._2D;
@@ -13,12 +12,12 @@ namespace Example
 {
     public static class MenuScenes
     {
-        public static void MainMenu() { Hub(typeof(MapManager), typeof(SimpleObjectPlacementController), Group3D()); Menu(typeof(SME.MainMenu)); }
-        public static void MainMenu2D() { Hub(typeof(MapManager2D), typeof(SimpleObjectPlacementController2D), Group2D()); Menu(typeof(SME.MainMenu2D)); }
+        public static void MainMenu() { Hub3D(); Menu(typeof(SME.MainMenu)); }
+        public static void MainMenu2D() { Hub2D(); Menu(typeof(SME.MainMenu2D)); }
 
         public static void PlayScene()
         {
-            Hub(typeof(MapManager), typeof(SimpleObjectPlacementController), Group3D());
+            Hub3D();
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0f, 10f, -10f);
@@ -26,19 +25,11 @@ namespace Example
             Play();
         }
 
-        public static void PlayScene2D() { Hub(typeof(MapManager2D), typeof(SimpleObjectPlacementController2D), Group2D()); Play(); }
+        public static void PlayScene2D() { Hub2D(); Play(); }
 
-        static void Hub(Type mapManager, Type simple, PrefabGroup group)
-        {
-            GameObject hub = Obj("SnappyMapEditor");
-            SnappyMapEditor editor = hub.AddComponent<SnappyMapEditor>();
-            editor.mapManager = (MapManager)hub.AddComponent(mapManager);
-            editor.mapManager.loadMapsFromBuildDirectory = false;
-            editor.prefabManager = hub.AddComponent<PrefabManager>();
-            editor.simpleObjectPlacementController = (SimpleObjectPlacementController)hub.AddComponent(simple);
-            editor.advancedObjectPlacementController = hub.AddComponent<AdvancedObjectPlacementController>();
-            editor.prefabGroups = new List<PrefabGroup> { group };
-        }
+        // The maps are read as the editors read them: from Resources, not the build directory.
+        static void Hub3D() { Hub<MapManager, SimpleObjectPlacementController>(Group3D()).mapManager.loadMapsFromBuildDirectory = false; }
+        static void Hub2D() { Hub<MapManager2D, SimpleObjectPlacementController2D>(Group2D()).mapManager.loadMapsFromBuildDirectory = false; }
 
         static void Menu(Type type)
         {
@@ -78,9 +69,7 @@ namespace Example
             sign.GetComponent<BillboardObject>().onlyShowInEditMode = false;
             Prop("Zone", typeof(ObstructionRenderer)).GetComponent<ObstructionRenderer>().isActiveInPlayMode = true;
             Prop("Fence", typeof(ObstructionRenderer));
-            PrefabGroup blocks = new PrefabGroup(MapEditorScene.PrefabGroupName);
-            blocks.paths = new List<string> { "Resources/" + MapEditorScene.PrefabGroupName, "Resources/Props" };
-            return blocks;
+            return Group(MapEditorScene.PrefabGroupName, "Props");
         }
 
         static GameObject Prop(string name, params Type[] components)
@@ -96,9 +85,7 @@ namespace Example
         {
             MapEditor2DScene.Pieces();
             SamplePieces2D();
-            PrefabGroup tiles = new PrefabGroup(MapEditor2DScene.PrefabGroupName);
-            tiles.paths = new List<string> { "Resources/" + MapEditor2DScene.PrefabGroupName };
-            return tiles;
+            return Group(MapEditor2DScene.PrefabGroupName);
         }
 
         /// <summary>
