@@ -18,7 +18,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static Object Load(string path, Type systemTypeInstance)
         {
-            return All(systemTypeInstance).FirstOrDefault(p => Same(p.Key, path)).Value;
+            return All(systemTypeInstance, key => Same(key, path)).FirstOrDefault();
         }
 
         public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
@@ -27,31 +27,26 @@ namespace UnityEngine
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             string folder = Norm(path);
-            return All(systemTypeInstance).Where(p => Same(Dir(p.Key), folder)).Select(p => p.Value).ToArray();
+            return All(systemTypeInstance, key => Same(Dir(key), folder)).ToArray();
         }
 
         static string Norm(string p) { return (p ?? "").Replace('\\', '/').Trim('/'); }
         static string Dir(string p) { p = Norm(p); int i = p.LastIndexOf('/'); return i < 0 ? "" : p.Substring(0, i); }
         static bool Same(string a, string b) { return string.Equals(Norm(a), Norm(b), StringComparison.OrdinalIgnoreCase); }
 
-        static IEnumerable<KeyValuePair<string, Object>> All(Type type)
+        // The assets whose paths are wanted: registered ones first, then files (read only when wanted).
+        static IEnumerable<Object> All(Type type, Func<string, bool> wanted)
         {
             foreach (var p in Host.resources.ToList())
-                if (p.Value != null && type.IsInstanceOfType(p.Value)) yield return p;
-            foreach (var p in Files())
-                if (type.IsInstanceOfType(p.Value)) yield return p;
-        }
-
-        static IEnumerable<KeyValuePair<string, Object>> Files()
-        {
+                if (p.Value != null && type.IsInstanceOfType(p.Value) && wanted(p.Key)) yield return p.Value;
             string root = Application.dataPath;
             foreach (string dir in Directory.EnumerateDirectories(root, "Resources", SearchOption.AllDirectories).OrderBy(d => d, StringComparer.Ordinal))
                 foreach (string file in Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    Object asset = LoadFile(file);
-                    if (asset == null) continue;
                     string rel = Path.GetRelativePath(dir, file).Replace('\\', '/');
-                    yield return new KeyValuePair<string, Object>(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length), asset);
+                    if (!wanted(rel.Substring(0, rel.Length - Path.GetExtension(rel).Length))) continue;
+                    Object asset = LoadFile(file);
+                    if (asset != null && type.IsInstanceOfType(asset)) yield return asset;
                 }
         }
 
