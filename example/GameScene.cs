@@ -18,7 +18,6 @@ namespace Example
         public static void Build()
         {
             Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(PiecesGroup));
-            LevelPieces();
 
             Obj("GameManager", null, typeof(GameManager));
             Obj("AdMobInterstitial", null, typeof(AdMobInterstitial));
@@ -114,7 +113,7 @@ namespace Example
 
         // The pieces the level maps are made of, registered under Resources/Level as their prefab
         // files. The map loader drops a piece's own collider, so the working parts are its children.
-        static void LevelPieces()
+        internal static void LevelPieces()
         {
             Piece("FireboyStart", "Levelstart_Fireboy");
             Piece("WatergirlStart", "Levelstart_Watergirl");

@@ -13,7 +13,7 @@ namespace Example
 
         public static void Build()
         {
-            // The advanced controller is the only one there is (3D).
+            // The advanced controller is the only one there is (3D), so the settings offer no AdvancedMode.
             SnappyMapEditor editor = Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(PrefabGroupName));
             editor.gameObject.AddComponent<InputManager>();
             AdvancedObjectPlacementController advanced = editor.advancedObjectPlacementController;
@@ -25,8 +25,6 @@ namespace Example
             advanced.moveGizmoPrefab = MapEditorScene.GizmoPrefab("MoveGizmo", editor.axisLayer);
             advanced.rotateGizmoPrefab = MapEditorScene.GizmoPrefab("RotateGizmo", editor.axisLayer);
 
-            Pieces();
-
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
             cam.transform.position = new Vector3(0f, 0f, -10f);
@@ -36,10 +34,10 @@ namespace Example
             cam.AddComponent<MapEditorCamera2D>().gizmoCamera = gizmo;
 
             EventSystem();
-            MapEditorScene.BuildUI<MapEditorUIManager2D>();
+            MapEditorScene.BuildUI<MapEditorUIManager2D>(advancedPlacement: false);
         }
 
-        /// <summary>The pieces of the "Tiles" group (the 2D menu and play scene load the same).</summary>
+        /// <summary>The pieces of the "Tiles" group (the 2D menu and play scene use the same group).</summary>
         internal static void Pieces()
         {
             Piece("Square", 1, 1);

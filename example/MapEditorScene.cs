@@ -1,5 +1,5 @@
 // SME_MapEditor as its scene file holds it: the editor hub with its managers and controllers, the
-// camera, the UI panels wired to MapEditorUIManager, and one prefab group of blank pieces.
+// camera, the UI panels wired to MapEditorUIManager, and one prefab group of blank pieces and props.
 using SME;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,7 +13,7 @@ namespace Example
 
         public static void Build()
         {
-            SnappyMapEditor editor = Hub<MapManager, SimpleObjectPlacementController>(Group(PrefabGroupName));
+            SnappyMapEditor editor = Hub<MapManager, SimpleObjectPlacementController>(PieceGroup());
             editor.gameObject.AddComponent<InputManager>();
             AdvancedObjectPlacementController advanced = editor.advancedObjectPlacementController;
 
@@ -22,8 +22,6 @@ namespace Example
             editor.prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
             advanced.moveGizmoPrefab = GizmoPrefab("MoveGizmo", editor.axisLayer);
             advanced.rotateGizmoPrefab = GizmoPrefab("RotateGizmo", editor.axisLayer);
-
-            Pieces();
 
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";
@@ -60,7 +58,10 @@ namespace Example
             h.AddComponent<AxisComponent>().axis = axis;
         }
 
-        /// <summary>The pieces of the "Blocks" group (the menus and play scene load the same).</summary>
+        /// <summary>The "Blocks" pieces and, under Resources/Props, those that react to play mode (the menu and play scene use the same).</summary>
+        internal static PrefabGroup PieceGroup() { return Group(PrefabGroupName, "Props"); }
+
+        /// <summary>The pieces of the "Blocks" group.</summary>
         internal static void Pieces()
         {
             Piece("Cube", 1, 1, 1);
@@ -79,7 +80,7 @@ namespace Example
             Host.RegisterResource(PrefabGroupName + "/" + name, Prefab(piece));
         }
 
-        internal static void BuildUI<T>() where T : MapEditorUIManager
+        internal static void BuildUI<T>(bool advancedPlacement = true) where T : MapEditorUIManager
         {
             GameObject canvas = Obj("Canvas", null, typeof(RectTransform));
             MapEditorUIManager ui = canvas.AddComponent<T>();
@@ -116,7 +117,7 @@ namespace Example
             Transform s = ui.settingsPanel.transform;
             ToggleGroup methods = ui.settingsPanel.AddComponent<ToggleGroup>();
             ui.simpleMode = ModeToggle("SimpleMode", s, methods, ui, "SwitchToSimpleMode");
-            ui.advancedMode = ModeToggle("AdvancedMode", s, methods, ui, "SwitchToAdvancedMode");
+            if (advancedPlacement) ui.advancedMode = ModeToggle("AdvancedMode", s, methods, ui, "SwitchToAdvancedMode");
             Button("NewMap", s, ui, "NewMapPanel");
             Button("SaveMap", s, ui, "SaveMapPanel");
             Button("LoadMap", s, ui, "LoadMapPanel");

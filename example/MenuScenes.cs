@@ -1,7 +1,6 @@
 // SME_MainMenu, SME_PlayScene and their 2D twins as their scene files hold them: the editor hub with a
 // map manager and the editors' prefab group (so maps saved by the editors load), and the menu or play UI
-// wired to MainMenu(2D) / PlayScene. The play scenes' group also holds blank pieces that react to play
-// mode and the sample players.
+// wired to MainMenu(2D) / PlayScene. Also the pieces that react to play mode and the sample players.
 using System;
 using SME;
 using UnityEngine;
@@ -28,8 +27,8 @@ namespace Example
         public static void PlayScene2D() { Hub2D(); Play(); }
 
         // The maps are read as the editors read them: from Resources, not the build directory.
-        static void Hub3D() { Hub<MapManager, SimpleObjectPlacementController>(Group3D()).mapManager.loadMapsFromBuildDirectory = false; }
-        static void Hub2D() { Hub<MapManager2D, SimpleObjectPlacementController2D>(Group2D()).mapManager.loadMapsFromBuildDirectory = false; }
+        static void Hub3D() { Hub<MapManager, SimpleObjectPlacementController>(MapEditorScene.PieceGroup()).mapManager.loadMapsFromBuildDirectory = false; }
+        static void Hub2D() { Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(MapEditor2DScene.PrefabGroupName)).mapManager.loadMapsFromBuildDirectory = false; }
 
         static void Menu(Type type)
         {
@@ -56,10 +55,9 @@ namespace Example
             EventSystem();
         }
 
-        /// <summary>The editor's "Blocks" group plus, under Resources/Props, pieces that react to play mode.</summary>
-        static PrefabGroup Group3D()
+        /// <summary>Blank pieces that react to play mode, registered under Resources/Props.</summary>
+        internal static void Props()
         {
-            MapEditorScene.Pieces();
             GameObject lamp = Prop("Lamp", typeof(ToggleChildren));
             Obj("Light", lamp.transform).SetActive(false);
             GameObject marker = Prop("Marker");
@@ -69,7 +67,6 @@ namespace Example
             sign.GetComponent<BillboardObject>().onlyShowInEditMode = false;
             Prop("Zone", typeof(ObstructionRenderer)).GetComponent<ObstructionRenderer>().isActiveInPlayMode = true;
             Prop("Fence", typeof(ObstructionRenderer));
-            return Group(MapEditorScene.PrefabGroupName, "Props");
         }
 
         static GameObject Prop(string name, params Type[] components)
@@ -80,16 +77,8 @@ namespace Example
             return piece;
         }
 
-        /// <summary>The 2D editor's "Tiles" group, with the sample pieces.</summary>
-        static PrefabGroup Group2D()
-        {
-            MapEditor2DScene.Pieces();
-            SamplePieces2D();
-            return Group(MapEditor2DScene.PrefabGroupName);
-        }
-
         /// <summary>
-        /// Blank 2D pieces for play, registered under Resources/Tiles (SME_MapEditor2D may list them too): a wall
+        /// Blank 2D pieces for play, registered under Resources/Tiles: a wall
         /// on "BlockingLayer" with a collider of its own besides Obstruction2D's (MapManager2D drops one on load),
         /// the stepping player with its camera, and the platformer.
         /// </summary>

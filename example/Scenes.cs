@@ -16,6 +16,18 @@ namespace Example
             Host.RegisterScene("SME_MainMenu2D", MenuScenes.MainMenu2D);
             Host.RegisterScene("SME_PlayScene2D", MenuScenes.PlayScene2D);
             Host.RegisterScene("Game", GameScene.Build);
+            Host.Build(RegisterResources);
+        }
+
+        // The prefabs a build holds under Resources, registered once, so every scene lists the same pieces
+        // whichever scene came first.
+        static void RegisterResources()
+        {
+            MapEditorScene.Pieces();
+            MenuScenes.Props();
+            MapEditor2DScene.Pieces();
+            MenuScenes.SamplePieces2D();
+            GameScene.LevelPieces();
         }
     }
 }

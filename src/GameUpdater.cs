@@ -197,23 +197,17 @@ public class GameUpdater : MonoBehaviour
             FileStream file = File.Open(UserGameDataFilePath, FileMode.Open);
             UserGameData = (List<LevelData>) new BinaryFormatter() { Binder = new LevelDataBinder() }.Deserialize(file);
             file.Close();
-            if(UserGameData.Count < MultiplayerHandler.Instance.LevelFiles.Count)
+            var toAdd = MultiplayerHandler.Instance.LevelFiles.Except(UserGameData.Select(a => a.levelName));
+            foreach(var level in toAdd)
             {
-                var toAdd = MultiplayerHandler.Instance.LevelFiles.Except(UserGameData.Select(a => a.levelName));
-                foreach(var level in toAdd)
-                {
-                    UserGameData.Add(new LevelData() { levelName = level, isCompleted = false });
-                }
+                UserGameData.Add(new LevelData() { levelName = level, isCompleted = false });
             }
 
-            if(UserGameData.Count > MultiplayerHandler.Instance.LevelFiles.Count)
+            var toRemove = UserGameData.Select(a => a.levelName).Except(MultiplayerHandler.Instance.LevelFiles).ToList();
+            foreach(var level in toRemove)
             {
-                var toRemove = UserGameData.Select(a => a.levelName).Except(MultiplayerHandler.Instance.LevelFiles).ToList();
-                foreach(var level in toRemove)
-                {
-                    var levelToRemove = level;
-                    UserGameData.RemoveAll(a => a.levelName == levelToRemove);
-                }
+                var levelToRemove = level;
+                UserGameData.RemoveAll(a => a.levelName == levelToRemove);
             }
         }
         else

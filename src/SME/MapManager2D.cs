@@ -49,6 +49,8 @@ namespace SME {
 		/// work exceeds loadingMaxFrameTime milliseconds.
 		/// </summary>
 		protected override IEnumerator LoadMapObjects(Map map, bool useLoadBalancing, Action<bool, string> mapLoadedCallback) {
+			if (Singleton<Grid2D>.Instance != null)
+				Singleton<Grid2D>.Instance.SetGridSize((int)map.GetMapSize().x, (int)map.GetMapSize().y);
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.LoadXml(map.GetXMLData());
 			XmlNodeList prefabs = xmlDoc.SelectNodes ("Map/GameObjects/Prefab");

@@ -56,7 +56,7 @@ namespace SME
 
         public void MainMenu()
         {
-            Application.LoadLevel("SME_MainMenu");
+            Application.LoadLevel(Application.loadedLevelName == "SME_PlayScene2D" ? "SME_MainMenu2D" : "SME_MainMenu");
         }
 
         public void Resume()

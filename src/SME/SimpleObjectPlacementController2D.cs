@@ -103,8 +103,8 @@ namespace SME {
 			RaycastHit2D hit;
 			// The ray is cast from the cursor point, so it hits the collider the cursor lies
 			// inside; hits on the grid are ignored.
-			if (Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -122,8 +122,8 @@ namespace SME {
 		protected override void Delete() {
 			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -140,8 +140,8 @@ namespace SME {
 			}
 			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.up, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
 				if (hit.collider != null) {
 					if (hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						HideHighlightObject();

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Application and PlayerPrefs: data folders under Host.DataRoot,
-// LoadLevel handed to SceneManager, OpenURL logged; PlayerPrefs kept in memory.
+// LoadLevel handed to SceneManager, loadedLevelName the active scene, OpenURL logged; PlayerPrefs kept in memory.
 using System.Collections.Generic;
 using System.IO;
 
@@ -21,6 +21,7 @@ namespace UnityEngine
             return path;
         }
 
+        public static string loadedLevelName { get { return Host.ActiveScene; } }
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
         public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
     }

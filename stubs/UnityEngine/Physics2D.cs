@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics queries: Collider2D, BoxCollider2D, Rigidbody2D, RaycastHit2D, Physics2D.Raycast/Linecast
-// against oriented boxes in the xy plane, IsTouchingLayers, and the 2D trigger events (run from Physics.cs). Bodies are not simulated.
+// (a zero direction asks for the collider holding the origin) against oriented boxes in the xy plane, IsTouchingLayers, and the 2D trigger events (run from Physics.cs). Bodies are not simulated.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -71,8 +71,8 @@ namespace UnityEngine
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, float minDepth = Mathf.NegativeInfinity, float maxDepth = Mathf.Infinity)
         {
             RaycastHit2D best = default(RaycastHit2D);
-            if (direction.sqrMagnitude < 1e-12f) return best;
-            Vector2 d = direction.normalized;
+            // A zero direction is a point query: the collider holding the origin, at distance 0.
+            Vector2 d = direction.sqrMagnitude < 1e-12f ? Vector2.zero : direction.normalized;
             foreach (Collider2D c in Host.SceneComponents<Collider2D>().ToList())
             {
                 if (!c.enabled || (c.isTrigger && !queriesHitTriggers) || (layerMask & (1 << c.gameObject.layer)) == 0) continue;

@@ -208,6 +208,12 @@ namespace Game.Tests
             Restart();
             Assert.Equal("Level1.xml+ Level3.xml- Level4.xml-", Names(ReadUserData()));
             Assert.Equal("Level1.xml+ Level3.xml- Level4.xml-", Names(Handler.UserGameData));
+
+            // One level goes and another comes in the same update.
+            File.Delete(Path.Combine(served, "Level3.xml"));
+            File.Copy(Path.Combine(served, "Level1.xml"), Path.Combine(served, "Level5.xml"));
+            Restart();
+            Assert.Equal("Level1.xml+ Level4.xml- Level5.xml-", Names(ReadUserData()));
         }
 
         [Fact]

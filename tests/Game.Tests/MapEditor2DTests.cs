@@ -98,7 +98,10 @@ namespace Game.Tests
             Assert.Equal(SimpleObjectPlacementController.State.editing, Simple.GetState());
             Play.Near(new Vector3(2f, 0.5f, -1f), MapRoot.GetChild(1).position);
 
-            play.Do("key Alpha3", "click 1200 560", "click 960 540");
+            // The empty cell below the Tall holds nothing to delete.
+            play.Do("key Alpha3", "click 710 190");
+            Assert.Equal(2, MapRoot.childCount);
+            play.Do("click 1200 560", "click 960 540");
             Assert.Equal(new[] { "Tiles_Tall" }, MapRoot.Cast<Transform>().Select(t => t.name));
         }
 
@@ -147,6 +150,7 @@ namespace Game.Tests
             Assert.Equal("Duo", play.Do("print LoadMapName.text"));
             play.Do("press ConfirmLoad", "frames 2");
 
+            Assert.Equal(new Vector2(10, 8), Grid2D.Instance.GetGridSize());
             Assert.Equal(new[] { "Tiles_Long", "Tiles_Square" }, MapRoot.Cast<Transform>().Select(t => t.name));
             Transform piece = MapRoot.GetChild(0);
             Play.Near(new Vector3(0.5f, 0f, -1f), piece.position);

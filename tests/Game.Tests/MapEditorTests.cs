@@ -52,7 +52,7 @@ namespace Game.Tests
         public void AChosenPieceFollowsTheMouseSnappedAndAClickPlacesIt()
         {
             NewMap(10, 8);
-            Assert.Equal("3", play.Do("print ObjectsPanel:ObjectList.content.childCount"));
+            Assert.Equal("7", play.Do("print ObjectsPanel:ObjectList.content.childCount"));
 
             play.Do("press Long", "mouse 1000 560");
             Assert.Equal(new Vector3(1f, 0.5f, 0.5f), Current.transform.position);

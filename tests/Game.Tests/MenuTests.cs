@@ -103,6 +103,9 @@ namespace Game.Tests
             Assert.Equal(x + 2.72f, At("Tiles_Hero").x, 3);
             play.Do("key Space");
             Assert.True(At("Tiles_Hero").y > 3.5f);
+
+            play.Do("key Escape", "press MainMenu");
+            Assert.Equal("SME_MainMenu2D", Host.ActiveScene);
         }
 
         [Fact]
