@@ -13,17 +13,15 @@ namespace Example
 
         public static void Build()
         {
-            // The advanced controller is the only one there is (3D), so the settings offer no AdvancedMode.
+            // The advanced controller is the only one there is (3D), so the settings offer no AdvancedMode
+            // and it needs no gizmos.
             SnappyMapEditor editor = Hub<MapManager2D, SimpleObjectPlacementController2D>(Group(PrefabGroupName));
             editor.gameObject.AddComponent<InputManager>();
-            AdvancedObjectPlacementController advanced = editor.advancedObjectPlacementController;
 
             GameObject grid = Obj("Grid2D", null, typeof(SpriteRenderer), typeof(Grid2D));
             editor.mapManager.gridPrefab = Prefab(grid);
             editor.mapManager.loadMapsFromBuildDirectory = false;
             editor.prefabManager.missingIcon = Blank(64, 64, "MissingIcon");
-            advanced.moveGizmoPrefab = MapEditorScene.GizmoPrefab("MoveGizmo", editor.axisLayer);
-            advanced.rotateGizmoPrefab = MapEditorScene.GizmoPrefab("RotateGizmo", editor.axisLayer);
 
             GameObject cam = Obj("Main Camera", null, typeof(Camera));
             cam.tag = "MainCamera";

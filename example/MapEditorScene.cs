@@ -40,7 +40,7 @@ namespace Example
             return Prefab(grid);
         }
 
-        internal static GameObject GizmoPrefab(string name, string axisLayer)
+        static GameObject GizmoPrefab(string name, string axisLayer)
         {
             GameObject root = Obj(name);
             Handle(root, "X", AxisComponent.Axis.X, new Vector3(0.5f, 0f, 0f), new Vector3(1f, 0.1f, 0.1f), axisLayer);
