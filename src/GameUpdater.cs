@@ -95,7 +95,8 @@ public class GameUpdater : MonoBehaviour
             File.WriteAllText(UpdateFilePath, remoteData);
         }
 
-        var files = File.ReadAllLines(UpdateFilePath);
+        // An empty answer on the first start writes no update file: there are no levels yet.
+        var files = File.Exists(UpdateFilePath) ? File.ReadAllLines(UpdateFilePath) : new string[0];
         foreach (var file in files)
         {
             MultiplayerHandler.Instance.LevelFiles.Add(file.Split('|')[0]);
@@ -195,7 +196,14 @@ public class GameUpdater : MonoBehaviour
         if (File.Exists(UserGameDataFilePath))
         {
             FileStream file = File.Open(UserGameDataFilePath, FileMode.Open);
-            UserGameData = (List<LevelData>) new BinaryFormatter() { Binder = new LevelDataBinder() }.Deserialize(file);
+            try
+            {
+                UserGameData = (List<LevelData>) new BinaryFormatter() { Binder = new LevelDataBinder() }.Deserialize(file);
+            }
+            catch (SerializationException)
+            {
+                // Unreadable user data starts anew: every level is added below.
+            }
             file.Close();
             var toAdd = MultiplayerHandler.Instance.LevelFiles.Except(UserGameData.Select(a => a.levelName));
             foreach(var level in toAdd)

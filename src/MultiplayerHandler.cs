@@ -68,6 +68,10 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     private Transform levelStart1;
 
+    private Vector3 levelStartPosition0;
+
+    private Vector3 levelStartPosition1;
+
     public int currentLevel;
 
     public int myCharacter;
@@ -153,10 +157,12 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         if (GUIManager.Instance.PauseScreen.activeInHierarchy) {
             GUIManager.Instance.SetPause(false);
         }
-        // The start transforms are cached once; ClearLevel and ReplacePeer use them as the fixed
-        // spawn points, and LevelLoadComplete moves them to the level's own start markers.
+        // The start transforms and their first positions are cached once; LevelLoadComplete moves
+        // them to the level's own start markers, and ClearLevel puts them back.
         levelStart0 = GameObject.Find("LevelStart0").transform;
         levelStart1 = GameObject.Find("LevelStart1").transform;
+        levelStartPosition0 = levelStart0.position;
+        levelStartPosition1 = levelStart1.position;
         ClearLevel();
         PlayButton.onClick.AddListener(PlayButtonPressed);
         PlaySingleButton.onClick.AddListener(PlaySingleButtonPressed);
@@ -181,8 +187,8 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     }
     private void ClearLevel()
     {
-        GameObject.Find("LevelStart0").transform.position = levelStart0.transform.position;
-        GameObject.Find("LevelStart1").transform.position = levelStart1.transform.position;
+        GameObject.Find("LevelStart0").transform.position = levelStartPosition0;
+        GameObject.Find("LevelStart1").transform.position = levelStartPosition1;
         PersistentSingleton<LevelController>.Instance.DestroyLevel();
         ClearLevelStuff();
         ResetPlayer();
@@ -853,6 +859,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         PersistentSingleton<GameManager>.Instance.Player = this.ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         this.myCharacter = character;
         Peer = ((GameObject)Instantiate(this.PeerPrefabs[peerCharacter], t0.position, t0.rotation)).GetComponent<CorgiControllerMultiplayer>();
+        Destroy(Peer.gameObject.GetComponent<Rigidbody2D>());
     }
 
     public void OpenRateUs()

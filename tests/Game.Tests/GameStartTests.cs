@@ -76,6 +76,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyLevelListOnTheFirstStartStillFinishesTheUpdate()
+        {
+            foreach (string file in Directory.GetFiles(served)) File.Delete(file);
+            Start();
+            play.Do("frames 60");
+
+            Assert.Empty(Host.Exceptions);
+            Assert.Empty(Handler.LevelFiles);
+            Assert.Equal("False", play.Do("print UpdateScreen.activeSelf"));
+        }
+
+        [Fact]
         public void StartUpNamesAGuestConnectsShowsTheMenuAndSpawnsStoppedCharactersAtTheStarts()
         {
             Start();
