@@ -83,7 +83,9 @@ namespace SME
             if (activeColliders.Count == 0 && !canBuild && IsContainedInGrid())
             {
                 canBuild = true;
-                HideCube();
+                ShowValidColor();
+                if (deselected)
+                    HideCube();
             }
         }
 
@@ -150,11 +152,10 @@ namespace SME
             if (!IsColliderValid(c))
                 return;
 
-            if (!allowClipping)
+            activeColliders.Remove(c);
+            // Buildable again only when the last overlap ends inside the grid.
+            if (!allowClipping && activeColliders.Count == 0 && IsContainedInGrid())
             {
-                activeColliders.Remove(c);
-                // Marks the object buildable as soon as one overlap ends, even while others
-                // remain. OnTriggerStay sets it back to false on the next physics step.
                 canBuild = true;
                 ShowValidColor();
 

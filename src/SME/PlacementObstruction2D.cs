@@ -79,7 +79,10 @@ namespace SME {
 			// destroyed without an exit event.
 			if(IsContainedInGrid() && activeColliders.Count == 0 && !canBuild) {
 				canBuild = true;
-				HideCube();
+				ShowValidColor();
+				if(deselected) {
+					HideCube();
+				}
 			}
 		}
 		
@@ -131,15 +134,14 @@ namespace SME {
 		}
 		
 		/// <summary>
-		/// Marks the object valid on any single exit, even while other colliders still overlap;
-		/// Update and the stay events settle the state.
+		/// Marks the object valid only when the last overlapping collider leaves inside the grid.
 		/// </summary>
 		void OnTriggerExit2D(Collider2D c) {
 			if(!IsColliderValid(c)) {
 				return;
 			}
-			if(IsContainedInGrid() && !allowClipping) {
-				activeColliders.Remove(c);
+			activeColliders.Remove(c);
+			if(IsContainedInGrid() && !allowClipping && activeColliders.Count == 0) {
 				canBuild = true;
 				ShowValidColor();
 				noTriggerEvents = false;

@@ -38,6 +38,10 @@ namespace SME
         /// editing instead of spawning more copies.
         /// </summary>
         protected bool isEditing;
+        /// <summary>
+        /// The piece picked up by Edit, kept inactive until its copy is placed.
+        /// </summary>
+        protected UnityEngine.GameObject editedObject;
 
         // Use this for initialization
         protected virtual void Awake()
@@ -253,6 +257,12 @@ namespace SME
             {
                 HideHighlightObject();
                 Destroy(currentObject);
+                // A piece picked up by Edit and not placed again comes back.
+                if (editedObject != null)
+                {
+                    editedObject.SetActive(true);
+                    editedObject = null;
+                }
             }
             else if (currentState == State.editing)
             {
@@ -343,6 +353,8 @@ namespace SME
 
                 if (isEditing == true)
                 {
+                    Destroy(editedObject);
+                    editedObject = null;
                     SetState(State.editing);
                 }
             }
@@ -370,7 +382,8 @@ namespace SME
                 CreateObject(hit.transform.gameObject.name);
                 currentObject.transform.position = hit.transform.position;
                 currentObject.transform.rotation = hit.transform.rotation;
-                Destroy(hit.collider.gameObject);
+                editedObject = hit.collider.gameObject;
+                editedObject.SetActive(false);
 
                 HideHighlightObject();
             }

@@ -89,6 +89,8 @@ namespace SME {
 				//After we've placed the current object, create a new object so we don't have to keep selecting an object type
 				CreateObject(currentObjectName);
 				if(isEditing) {
+					Destroy(editedObject);
+					editedObject = null;
 					SetState(State.editing);
 				}
 			}
@@ -96,7 +98,7 @@ namespace SME {
 		
 		/// <summary>
 		/// Picks up the obstruction under the cursor: a new object of the same name takes its
-		/// position and rotation, and the old one is destroyed.
+		/// position and rotation, and the old one is kept inactive until the new one is placed.
 		/// </summary>
 		protected override void Edit() {
 			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
@@ -113,7 +115,8 @@ namespace SME {
 					CreateObject(hit.transform.gameObject.name);
 					currentObject.transform.position = hit.transform.position;
 					currentObject.transform.rotation = hit.transform.rotation;
-					Destroy(hit.collider.gameObject);
+					editedObject = hit.collider.gameObject;
+					editedObject.SetActive(false);
 					HideHighlightObject();
 				}
 			}

@@ -82,6 +82,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APieceThatLeftAnOverlapOffTheGridIsPlacedOnAnEmptyCellAndShowsValid()
+        {
+            NewMap(10, 8);
+            play.Do("press Long", "mouse 1000 560", "click", "move Tiles_Long 5 0.5", "press Square", "mouse 1500 560", "frames 2",
+                "move Tiles_Long 0 0.5", "frames 2", "mouse 700 400", "frames 2");
+
+            Assert.True(Current.GetComponent<PlacementObstruction2D>().canBuild);
+            Renderer cube = Current.transform.Find("Cube").GetComponent<Renderer>();
+            Assert.True(cube.gameObject.activeSelf);
+            Assert.Equal(new Color(0f, 1f, 0f, .2f), cube.material.color);
+            play.Do("click");
+            Assert.Equal(2, MapRoot.childCount);
+        }
+
+        [Fact]
         public void EditPicksAPieceUpDeleteRemovesItAndTheHighlightFollowsTheCursor()
         {
             NewMap(10, 8);
@@ -93,8 +108,11 @@ namespace Game.Tests
 
             play.Do("mouse 1000 560", "click");
             Assert.Equal(SimpleObjectPlacementController.State.placing, Simple.GetState());
-            Assert.Equal(1, MapRoot.childCount);
-            play.Do("mouse 1200 560", "click");
+            Assert.Equal(1, MapRoot.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+            play.Do("key Alpha3", "frames 1");
+            Assert.Equal(2, MapRoot.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+
+            play.Do("key Alpha2", "mouse 1000 560", "click", "mouse 1200 560", "click");
             Assert.Equal(SimpleObjectPlacementController.State.editing, Simple.GetState());
             Play.Near(new Vector3(2f, 0.5f, -1f), MapRoot.GetChild(1).position);
 

@@ -77,8 +77,13 @@ namespace Game.Tests
 
             play.Do("click");
             Assert.Equal(SimpleObjectPlacementController.State.placing, Simple.GetState());
-            Assert.Equal(1, MapRoot.childCount);
-            play.Do("mouse 1200 560", "click");
+            Assert.Equal(1, MapRoot.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+            // Leaving Edit before placing again puts the piece back.
+            play.Do("key Alpha1", "frames 1");
+            Assert.Equal(2, MapRoot.Cast<Transform>().Count(t => t.gameObject.activeSelf));
+            Assert.Equal(new Vector3(1f, 0.5f, 0.5f), MapRoot.GetChild(0).position);
+
+            play.Do("key Alpha2", "mouse 1000 560", "click", "mouse 1200 560", "click");
             Assert.Equal(SimpleObjectPlacementController.State.editing, Simple.GetState());
             Assert.Equal(new Vector3(4f, 0.5f, 0.5f), MapRoot.GetChild(1).position);
 
@@ -167,6 +172,19 @@ namespace Game.Tests
             Current.transform.position = new Vector3(0.5f, 0.5f, 0.5f);
             play.Do("frames 2");
             Assert.True(placing.canBuild);
+        }
+
+        [Fact]
+        public void APieceOffTheGridStaysInvalidWhenAnOverlapEnds()
+        {
+            NewMap(10, 8);
+            play.Do("press Long", "mouse 1000 560", "click", "press Cube", "mouse 0 0", "move Blocks_Long 5 0.5 0.5",
+                "move Blocks_Cube 4.5 0.5 0.5", "frames 2", "move Blocks_Cube -2.5 0.5 0.5", "frames 2");
+            PlacementObstruction placed = MapRoot.GetChild(0).GetComponent<PlacementObstruction>();
+            Assert.False(placed.canBuild);
+
+            play.Do("move Blocks_Long 1 0.5 0.5", "frames 2");
+            Assert.True(placed.canBuild);
         }
 
         [Fact]
