@@ -115,6 +115,7 @@ namespace SME
             if (currentState == State.deleting)
             {
                 Delete();
+                return;
             }
 
             if (currentState == State.moving)
@@ -511,6 +512,8 @@ namespace SME
             HideHighlightObject();
             HideMoveGizmo();
             HideRotateGizmo();
+            // The state is set before the new piece is held, so leaving viewing does not deselect it.
+            SetState(State.moving);
             currentObject = prefab.Instantiate(placedObjectPos, Vector3.zero);
             currentObject.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(prefabGroupName, currentObject);
             currentObjectObstruction = currentObject.GetComponent<Obstruction>();
@@ -531,7 +534,6 @@ namespace SME
 
             }
 
-            SetState(State.moving);
             ShowMoveGizmo(true);
         }
 

@@ -8,6 +8,9 @@ namespace SME
     {
         public string mapName = string.Empty; //The map name
         public Vector2 mapSize = Vector2.one; //The map size
+        public string mapAuthor = string.Empty; //The map author
+        public string mapDescription = string.Empty; //The map description
+        public Texture2D mapPreviewImage; //The map preview image
 
 
         public MapAttributes()

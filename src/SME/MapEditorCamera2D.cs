@@ -85,7 +85,8 @@ namespace SME {
 		}
 
 		public void LookAt(Vector3 position) {
-			StartCoroutine(SmoothLookAt(new Vector2(position.x, position.y)));
+			// The target is kept inside the bounds, where LateUpdate lets the camera reach it.
+			StartCoroutine(SmoothLookAt(new Vector2(Mathf.Clamp(position.x, xMin, xMax), Mathf.Clamp(position.y, yMin, yMax))));
 		}
 
 		/// <summary>

@@ -510,6 +510,9 @@ namespace SME
             if (Singleton<SnappyMapEditor>.Instance.mapManager.IsMapValid())
             {
                 currentMapAttributes.mapName = mapNameInput.text;
+                currentMapAttributes.mapAuthor = mapAuthorInput.text;
+                currentMapAttributes.mapDescription = mapDescriptionInput.text;
+                currentMapAttributes.mapPreviewImage = (Texture2D)savePreviewImage.texture;
                 // The size is read from the grid at save time, so it matches the grid as it is
                 // now.
                 currentMapAttributes.mapSize = Singleton<Grid>.Instance.GetGridSize();
@@ -596,6 +599,9 @@ namespace SME
         {
             MapAttributes mapAttributes = Singleton<SnappyMapEditor>.Instance.mapManager.GetMap(mapName).GetMapAttributes();
             loadMapName.text = mapAttributes.mapName;
+            loadMapAuthor.text = mapAttributes.mapAuthor;
+            loadMapDescription.text = mapAttributes.mapDescription;
+            loadPreviewImage.texture = mapAttributes.mapPreviewImage;
         }
 
         public virtual void ConfirmLoadMap(string mapName)

@@ -52,6 +52,9 @@ namespace SME
             if (SnappyMapEditor.Instance.mapManager.IsMapValid())
             {
                 currentMapAttributes.mapName = mapNameInput.text;
+                currentMapAttributes.mapAuthor = mapAuthorInput.text;
+                currentMapAttributes.mapDescription = mapDescriptionInput.text;
+                currentMapAttributes.mapPreviewImage = (Texture2D)savePreviewImage.texture;
                 currentMapAttributes.mapSize = Grid2D.Instance.GetGridSize();
                 SnappyMapEditor.Instance.mapManager.SaveMap(currentMapAttributes);
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using System;
 using System.Linq;
+using System.Globalization;
 
 namespace SME
 {
@@ -115,7 +116,14 @@ namespace SME
 
             foreach (TextAsset text in Resources.LoadAll(path, typeof(TextAsset)))
             {
-                LoadMapAttributes(new Map(text.text), text.name, MapAttributesLoaded, MapAttributesLoadError);
+                try
+                {
+                    LoadMapAttributes(new Map(text.text), text.name, MapAttributesLoaded, MapAttributesLoadError);
+                }
+                catch (Exception e)
+                {
+                    MapAttributesLoadError("Unable to load map " + text.name + ": " + e.Message);
+                }
             }
         }
 
@@ -148,8 +156,15 @@ namespace SME
                     // only on LoadMap.
                     Map m = new Map(map);
 
-                    //Load Map Attributes
-                    LoadMapAttributes(m, fInfo.Name, MapAttributesLoaded, MapAttributesLoadError);
+                    //Load Map Attributes; a broken map is reported and the others still load
+                    try
+                    {
+                        LoadMapAttributes(m, fInfo.Name, MapAttributesLoaded, MapAttributesLoadError);
+                    }
+                    catch (Exception e)
+                    {
+                        MapAttributesLoadError("Unable to load map " + fInfo.Name + ": " + e.Message);
+                    }
 				}
 			}
         }
@@ -289,6 +304,14 @@ namespace SME
             writer.WriteString(attributes.mapName.Trim());
             writer.WriteEndElement();
 
+            writer.WriteStartElement("Author");
+            writer.WriteString(attributes.mapAuthor);
+            writer.WriteEndElement();
+
+            writer.WriteStartElement("Description");
+            writer.WriteString(attributes.mapDescription);
+            writer.WriteEndElement();
+
             // Size is written as floats from mapSize, while loading parses it with int.Parse, so
             // only whole-number sizes round-trip.
             writer.WriteStartElement("Size");
@@ -312,6 +335,10 @@ namespace SME
 
             writer.WriteStartElement("Height");
             writer.WriteValue(Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight);
+            writer.WriteEndElement();
+
+            writer.WriteStartElement("Data");
+            writer.WriteString(MapAttributes.ConvertImageToString(attributes.mapPreviewImage));
             writer.WriteEndElement();
 
             writer.WriteEndElement();
@@ -352,16 +379,16 @@ namespace SME
                 writer.WriteStartElement("Rot");
 
                 writer.WriteStartElement("X");
-                // Rotations are truncated to whole degrees, so fractional angles are lost on save.
-                writer.WriteValue((int)curChild.transform.eulerAngles.x);
+                // Rotations are rounded to whole degrees, so fractional angles are lost on save.
+                writer.WriteValue(Mathf.RoundToInt(curChild.transform.eulerAngles.x));
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("Y");
-                writer.WriteValue((int)curChild.transform.eulerAngles.y);
+                writer.WriteValue(Mathf.RoundToInt(curChild.transform.eulerAngles.y));
                 writer.WriteEndElement();
 
                 writer.WriteStartElement("Z");
-                writer.WriteValue((int)curChild.transform.eulerAngles.z);
+                writer.WriteValue(Mathf.RoundToInt(curChild.transform.eulerAngles.z));
                 writer.WriteEndElement();
 
                 writer.WriteEndElement();
@@ -403,6 +430,19 @@ namespace SME
             MapAttributes attributes = new MapAttributes();
             attributes.mapName = mapName;
             attributes.mapSize = size;
+            // Author, description and preview data are read where the map holds them.
+            XmlNode mapAuthor = mapInfo.SelectSingleNode("Author");
+            if (mapAuthor != null)
+                attributes.mapAuthor = mapAuthor.InnerText;
+            XmlNode mapDescription = mapInfo.SelectSingleNode("Description");
+            if (mapDescription != null)
+                attributes.mapDescription = mapDescription.InnerText;
+            XmlNode previewData = mapPreviewImage.SelectSingleNode("Data");
+            if (previewData != null)
+            {
+                attributes.mapPreviewImage = new Texture2D(width, height);
+                attributes.mapPreviewImage.LoadImage(Convert.FromBase64String(previewData.InnerText));
+            }
             map.SetMapAttribues(attributes);
             // Throws if no success callback is given, since success is invoked without a null
             // check.
@@ -447,7 +487,7 @@ namespace SME
 
                 float xPos;
                 //Try to parse float
-                if (!float.TryParse(posNode.SelectSingleNode("X").InnerText, out xPos))
+                if (!float.TryParse(posNode.SelectSingleNode("X").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out xPos))
                 {
                     //Invalid value
                     if (mapLoadedCallback != null)
@@ -460,7 +500,7 @@ namespace SME
 
                 float yPos;
                 //Try to parse float
-                if (!float.TryParse(posNode.SelectSingleNode("Y").InnerText, out yPos))
+                if (!float.TryParse(posNode.SelectSingleNode("Y").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out yPos))
                 {
                     //Invalid value
                     if (mapLoadedCallback != null)
@@ -470,7 +510,7 @@ namespace SME
                 }
 
                 //Try to parse float
-                if (!float.TryParse(posNode.SelectSingleNode("Z").InnerText, out zPos))
+                if (!float.TryParse(posNode.SelectSingleNode("Z").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out zPos))
                 {
                     //Invalid value
                     if (mapLoadedCallback != null)
@@ -486,7 +526,7 @@ namespace SME
 
                 float xRot;
                 //Try to parse float
-                if (!float.TryParse(rotNode.SelectSingleNode("X").InnerText, out xRot))
+                if (!float.TryParse(rotNode.SelectSingleNode("X").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out xRot))
                 {
                     //Invalid value
                     if (mapLoadedCallback != null)
@@ -497,7 +537,7 @@ namespace SME
 
                 float yRot;
                 //Try to parse float
-                if (!float.TryParse(rotNode.SelectSingleNode("Y").InnerText, out yRot))
+                if (!float.TryParse(rotNode.SelectSingleNode("Y").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out yRot))
                 {
                     //Invalid value
                     if(mapLoadedCallback != null)
@@ -507,7 +547,7 @@ namespace SME
                 }
 
                 //Try to parse float
-                if (!float.TryParse(rotNode.SelectSingleNode("Z").InnerText, out zRot))
+                if (!float.TryParse(rotNode.SelectSingleNode("Z").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out zRot))
                 {
                     //Invalid value
                     if (mapLoadedCallback != null)

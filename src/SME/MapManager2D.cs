@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Xml;
+using System.Globalization;
 
 namespace SME {
 
@@ -72,18 +73,24 @@ namespace SME {
 				float yPos;
 				// The first bad value reports failure and stops the load; objects already created
 				// stay in the scene.
-				if(!float.TryParse(posNode.SelectSingleNode("X").InnerText, out xPos) && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Invalid position value, " + name);
+				if(!float.TryParse(posNode.SelectSingleNode("X").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out xPos)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Invalid position value, " + name);
+					}
 					error = true;
 					break;
 				}
-				if(!float.TryParse(posNode.SelectSingleNode("Y").InnerText, out yPos) && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Invalid position value, " + name);
+				if(!float.TryParse(posNode.SelectSingleNode("Y").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out yPos)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Invalid position value, " + name);
+					}
 					error = true;
 					break;
 				}
-				if(!float.TryParse(posNode.SelectSingleNode("Z").InnerText, out zPos) && mapLoadedCallback != null) {
-					mapLoadedCallback (false, "Invalid position value, " + name);
+				if(!float.TryParse(posNode.SelectSingleNode("Z").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out zPos)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback (false, "Invalid position value, " + name);
+					}
 					error = true;
 					break;
 				}
@@ -91,18 +98,24 @@ namespace SME {
 				float zRot = 0;
 				float xRot;
 				float yRot;
-				if(!float.TryParse(rotNode.SelectSingleNode("X").InnerText, out xRot) && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Invalid rotation value, " + name);
+				if(!float.TryParse(rotNode.SelectSingleNode("X").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out xRot)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Invalid rotation value, " + name);
+					}
 					error = true;
 					break;
 				}
-				if(!float.TryParse(rotNode.SelectSingleNode("Y").InnerText, out yRot) && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Invalid rotation value, " + name);
+				if(!float.TryParse(rotNode.SelectSingleNode("Y").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out yRot)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Invalid rotation value, " + name);
+					}
 					error = true;
 					break;
 				}
-				if(!float.TryParse(rotNode.SelectSingleNode("Z").InnerText, out zRot) && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Invalid rotation value, " + name);
+				if(!float.TryParse(rotNode.SelectSingleNode("Z").InnerText, NumberStyles.Float, CultureInfo.InvariantCulture, out zRot)) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Invalid rotation value, " + name);
+					}
 					error = true;
 					break;
 				}
@@ -112,8 +125,10 @@ namespace SME {
 				// prefab.
 				g = Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
 				
-				if(g == null && mapLoadedCallback != null) {
-					mapLoadedCallback(false, "Unable to find specified prefab, " + name);
+				if(g == null) {
+					if(mapLoadedCallback != null) {
+						mapLoadedCallback(false, "Unable to find specified prefab, " + name);
+					}
 					error = true;
 					break;
 				}

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace SME
@@ -39,9 +41,9 @@ namespace SME
 
                 foreach (string path in prefabGroup.paths)
                 {
-                    // Resources.Load paths are relative to a Resources folder, so the "Resources/"
-                    // prefix is stripped; "Props/Resources/Walls" becomes "Props/Walls".
-                    foreach (UnityEngine.GameObject go in Resources.LoadAll(path.Replace("Resources/", string.Empty), typeof(UnityEngine.GameObject)))
+                    // Resources.Load paths are relative to a Resources folder, so everything up to
+                    // "Resources/" is stripped; "Props/Resources/Walls" becomes "Walls".
+                    foreach (UnityEngine.GameObject go in Resources.LoadAll(path.Split(new[] { "Resources/" }, StringSplitOptions.None).Last(), typeof(UnityEngine.GameObject)))
                     {
                         // Within one group, the first prefab with a given name wins, even when it
                         // comes from an earlier path.
@@ -141,7 +143,7 @@ namespace SME
             // icon under a later path of the group is never used.
             foreach (string s in GetPrefabGroupByName(prefabGroupName).paths)
             {
-                string path = s.Replace("Resources/", string.Empty);
+                string path = s.Split(new[] { "Resources/" }, StringSplitOptions.None).Last();
 
                 if (Resources.Load(path + "/" + objName) != null)
                 {

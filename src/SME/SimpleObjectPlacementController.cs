@@ -476,10 +476,10 @@ namespace SME
                     Vector3 backVector = new Vector3(0, 0, -1);
 
                     Vector3 topPoint = hit.point;
-                    Vector3 newPosition = Vector3.zero;
+                    Vector3 newPosition = topPoint;
 
                     // Normals are compared with a 0.01 tolerance, so only axis-aligned faces
-                    // count. Any other face leaves newPosition at Vector3.zero.
+                    // count. Any other face leaves newPosition at the hit point.
                     if (Vector3.Distance(hit.normal, rightVector) < 0.01f)
                     {
                         newPosition = new Vector3(x + obj.GetDimensionsWithRotation().x / 2f + currentObjectObstruction.GetDimensionsWithRotation().x / 2f,

@@ -196,6 +196,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GoingToABadPieceBeyondItsBoundsTheCameraStopsAtTheEdgeAndThenPansAgain()
+        {
+            NewMap(10, 8);
+            play.Do("press Long", "mouse 1000 560", "click", "key Escape", "move Tiles_Long 8 0.5", "frames 2");
+            Save("Far");
+            play.Do("frames 90");
+            Assert.Equal(5f, Cam.transform.position.x, 0.1f);
+
+            play.Do("mouse 960 540", "mousedown 2", "mouse 1960 540", "mouseup 2", "frames 2");
+            Assert.Equal(-5f, Cam.transform.position.x, 0.1f);
+        }
+
+        [Fact]
         public void PiecesSnapOnTheirRotatedSizeAndFitOnXAndYOnly()
         {
             GameObject piece = Object.Instantiate(SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab("Tiles", "Long"));

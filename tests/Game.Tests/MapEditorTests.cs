@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using SME;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -107,7 +110,13 @@ namespace Game.Tests
 
             play.Do("call MapEditorUIManager.LoadMapPanel");
             Assert.Equal("Lone", play.Do("print LoadMapName.text"));
-            play.Do("press ConfirmLoad", "frames 2");
+            Assert.Equal("Me Test", play.Do("print LoadMapAuthor.text") + " " + play.Do("print LoadMapDescription.text"));
+            Assert.Equal(SnappyMapEditor.Instance.mapPreviewImageWidth, GameObject.Find("LoadPreviewImage").GetComponent<RawImage>().texture.width);
+            // Under a locale with a decimal comma the saved positions read the same.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { play.Do("press ConfirmLoad", "frames 2"); }
+            finally { CultureInfo.CurrentCulture = culture; }
 
             Transform piece = MapRoot.GetChild(0);
             Assert.Equal("Blocks_Long", piece.name);
@@ -128,6 +137,17 @@ namespace Game.Tests
             Assert.Equal("True", play.Do("print InvalidMapLabel:Text.enabled"));
             Assert.Equal("False", play.Do("print Save:Button.interactable"));
             Assert.Equal(4.5f, Camera.main.transform.position.x, 3);
+        }
+
+        [Fact]
+        public void OverATiltedPieceTheChosenPieceStillFollowsTheCursor()
+        {
+            NewMap(10, 8);
+            play.Do("press Cube", "mouse 1000 560", "click");
+            // A loaded map may hold a piece turned by any angle.
+            MapRoot.GetChild(0).eulerAngles = new Vector3(30f, 0f, 0f);
+            play.Do("mouse 1000 600");
+            Assert.Equal(new Vector3(0.5f, 1.5f, 1.5f), Current.transform.position);
         }
 
         [Fact]
@@ -195,6 +215,29 @@ namespace Game.Tests
             Assert.Null(PrefabGroup.GetPrefabGroupFromGameObject("Brick"));
             Assert.Equal("Brick", PrefabGroup.GetGameObjectNameWithoutPrefabGroup("Brick"));
             Assert.Equal("Walls_Brick", PrefabGroup.GetGameObjectNameWithPrefabGroup("Walls", "Brick"));
+        }
+
+        [Fact]
+        public void APrefabGroupPathWithFoldersBeforeResourcesFindsItsPieces()
+        {
+            SnappyMapEditor.Instance.prefabGroups[0].paths = new List<string> { "Assets/MapEditor/Resources/Blocks" };
+            PrefabManager prefabs = new GameObject("Prefabs").AddComponent<PrefabManager>();
+            Assert.NotNull(prefabs.GetMapEditorPrefab("Blocks", "Cube"));
+        }
+
+        [Fact]
+        public void AMapFileThatCannotBeReadIsSkippedAndTheOthersLoad()
+        {
+            string dir = Application.dataPath + "/Resources/Maps";
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "/Cut.xml", "<Map><MapInfo><MapName>Cut</MapName>");
+            File.WriteAllText(dir + "/Good.xml", "<Map><MapInfo><MapName>Good</MapName><Size><Width>4</Width><Height>4</Height></Size>"
+                + "<PreviewImage><Width>8</Width><Height>8</Height></PreviewImage></MapInfo><GameObjects/></Map>");
+
+            Assert.Equal(new[] { "Good" }, SnappyMapEditor.Instance.mapManager.GetMaps(true).Keys);
+            SnappyMapEditor.Instance.mapDirectoryBuild = dir;
+            SnappyMapEditor.Instance.mapManager.LoadMapsFromBuildDirectory();
+            Assert.NotNull(SnappyMapEditor.Instance.mapManager.GetMap("Good.xml"));
         }
 
         [Theory]
