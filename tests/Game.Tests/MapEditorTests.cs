@@ -21,6 +21,16 @@ namespace Game.Tests
             play.Do("call MapEditorUIManager.NewMapPanel", "set WidthSlider " + width, "set HeightSlider " + height, "call MapEditorUIManager.CreateNewMap");
         }
 
+        /// <summary>A 4 by 4 map file with the given objects in the editor's maps folder; returns the folder.</summary>
+        static string WriteMap(string name, string objects)
+        {
+            string dir = Application.dataPath + "/Resources/Maps";
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(dir + "/" + name + ".xml", "<Map><MapInfo><MapName>" + name + "</MapName><Size><Width>4</Width><Height>4</Height></Size>"
+                + "<PreviewImage><Width>8</Width><Height>8</Height></PreviewImage></MapInfo><GameObjects>" + objects + "</GameObjects></Map>");
+            return dir;
+        }
+
         void Save(string name)
         {
             play.Do("key Escape", "call MapEditorUIManager.SetMapPreviewImage", "key Space",
@@ -228,11 +238,8 @@ namespace Game.Tests
         [Fact]
         public void AMapFileThatCannotBeReadIsSkippedAndTheOthersLoad()
         {
-            string dir = Application.dataPath + "/Resources/Maps";
-            Directory.CreateDirectory(dir);
+            string dir = WriteMap("Good", "");
             File.WriteAllText(dir + "/Cut.xml", "<Map><MapInfo><MapName>Cut</MapName>");
-            File.WriteAllText(dir + "/Good.xml", "<Map><MapInfo><MapName>Good</MapName><Size><Width>4</Width><Height>4</Height></Size>"
-                + "<PreviewImage><Width>8</Width><Height>8</Height></PreviewImage></MapInfo><GameObjects/></Map>");
 
             Assert.Equal(new[] { "Good" }, SnappyMapEditor.Instance.mapManager.GetMaps(true).Keys);
             SnappyMapEditor.Instance.mapDirectoryBuild = dir;
@@ -246,10 +253,7 @@ namespace Game.Tests
         public void ABrokenMapReportsFailureThroughTheLoadCallback(string x, string message)
         {
             string name = message.EndsWith("Sphere") ? "Blocks_Sphere" : "Blocks_Cube";
-            Directory.CreateDirectory(Application.dataPath + "/Resources/Maps");
-            File.WriteAllText(Application.dataPath + "/Resources/Maps/Broken.xml",
-                "<Map><MapInfo><MapName>Broken</MapName><Size><Width>4</Width><Height>4</Height></Size><PreviewImage><Width>8</Width><Height>8</Height></PreviewImage></MapInfo>"
-                + "<GameObjects><Prefab><Name>" + name + "</Name><Pos>" + x + "<Y>0.5</Y><Z>0.5</Z></Pos><Rot><X>0</X><Y>0</Y><Z>0</Z></Rot></Prefab></GameObjects></Map>");
+            WriteMap("Broken", "<Prefab><Name>" + name + "</Name><Pos>" + x + "<Y>0.5</Y><Z>0.5</Z></Pos><Rot><X>0</X><Y>0</Y><Z>0</Z></Rot></Prefab>");
             string result = null;
 
             SnappyMapEditor.Instance.mapManager.GetMaps(true);
