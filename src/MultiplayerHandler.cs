@@ -189,7 +189,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     {
         GameObject.Find("LevelStart0").transform.position = levelStartPosition0;
         GameObject.Find("LevelStart1").transform.position = levelStartPosition1;
-        PersistentSingleton<LevelController>.Instance.DestroyLevel();
+        LevelController.Instance.DestroyLevel();
         ClearLevelStuff();
         ResetPlayer();
         StopPlayer();
@@ -260,7 +260,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
             // peer must be set here; in single player this path is not reached because
             // waitingForReady is only set through IAmReady.
             PeerNameLabel.text = peer.name;
-            PersistentSingleton<LevelController>.Instance.ResetSplashes();
+            LevelController.Instance.ResetSplashes();
             GoogleAnalytics.Client.SendScreenHit((_isSinglePlayer ? "SP" : "MP") + " | Playing Level - " + (currentLevel + 1));
         }
         if (countTime) {
@@ -304,12 +304,12 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         if (waitingForNextLevel) {
             if (!_isSinglePlayer) {
                 if (hasPlayerVoted) {
-                    PersistentSingleton<LevelController>.Instance.PlayerOk.SetActive(playerVote);
-                    PersistentSingleton<LevelController>.Instance.PlayerNotOk.SetActive(!playerVote);
+                    LevelController.Instance.PlayerOk.SetActive(playerVote);
+                    LevelController.Instance.PlayerNotOk.SetActive(!playerVote);
                 }
                 if (hasPeerVoted) {
-                    PersistentSingleton<LevelController>.Instance.PeerOk.SetActive(peerVote);
-                    PersistentSingleton<LevelController>.Instance.PeerNotOk.SetActive(!peerVote);
+                    LevelController.Instance.PeerOk.SetActive(peerVote);
+                    LevelController.Instance.PeerNotOk.SetActive(!peerVote);
                 }
             }
             // A vote resolves only when both sides have voted; any "no" ends the session for this
@@ -326,12 +326,12 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         if (waitingForRestart) {
             if (!_isSinglePlayer) {
                 if (hasPlayerVoted) {
-                    PersistentSingleton<LevelController>.Instance.PlayerRestartOk.SetActive(playerVote);
-                    PersistentSingleton<LevelController>.Instance.PlayerRestartNotOk.SetActive(!playerVote);
+                    LevelController.Instance.PlayerRestartOk.SetActive(playerVote);
+                    LevelController.Instance.PlayerRestartNotOk.SetActive(!playerVote);
                 }
                 if (hasPeerVoted) {
-                    PersistentSingleton<LevelController>.Instance.PeerRestartOk.SetActive(peerVote);
-                    PersistentSingleton<LevelController>.Instance.PeerRestartNotOk.SetActive(!peerVote);
+                    LevelController.Instance.PeerRestartOk.SetActive(peerVote);
+                    LevelController.Instance.PeerRestartNotOk.SetActive(!peerVote);
                 }
             }
             if (hasPeerVoted && hasPlayerVoted) {
@@ -383,7 +383,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         GameObject peerStart = GameObject.Find("LevelStart" + (myCharacter + 1) % 2);
         ThisPlayer = ((GameObject)Instantiate(PlayerPrefabs[myCharacter], playerStart.transform.position, playerStart.transform.rotation)).GetComponent<CorgiController>();
         ThisPlayer.Tick += ThisPlayer_Tick;
-        PersistentSingleton<GameManager>.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
+        GameManager.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         if (Peer != null) {
             Destroy(Peer.gameObject);
         }
@@ -441,7 +441,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         Destroy(ThisPlayer.gameObject);
         ThisPlayer = ((GameObject)Instantiate(PlayerPrefabs[id], t.position, t.rotation)).GetComponent<CorgiController>();
         ThisPlayer.Tick += ThisPlayer_Tick;
-        PersistentSingleton<GameManager>.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
+        GameManager.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         // The peer is told about the change so it can swap its copy of this character with
         // ReplacePeer.
         SendPlayerChange(id);
@@ -461,7 +461,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         ResetPlayer();
         iAmReady = true;
         waitingForReady = true;
-        PersistentSingleton<LevelController>.Instance.WaitingForSyncIndicator.SetActive(true);
+        LevelController.Instance.WaitingForSyncIndicator.SetActive(true);
         SendPlayerReady();
     }
 
@@ -469,33 +469,33 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     {
         if (!_isSinglePlayer) {
             SendPlayerDead();
-            PersistentSingleton<MultiplayerHandler>.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+            MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
             StartCoroutine(LevelFailedPlaySound());
-            PersistentSingleton<LevelController>.Instance.LevelFailed(LocalUserName, peer.name);
+            LevelController.Instance.LevelFailed(LocalUserName, peer.name);
         } else {
-            PersistentSingleton<MultiplayerHandler>.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+            MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
             StartCoroutine(LevelFailedPlaySound());
-            PersistentSingleton<LevelController>.Instance.LevelFailed(string.Empty, string.Empty);
+            LevelController.Instance.LevelFailed(string.Empty, string.Empty);
         }
     }
 
     public void PeerHasDead()
     {
-        PersistentSingleton<MultiplayerHandler>.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
         StartCoroutine(LevelFailedPlaySound());
-        PersistentSingleton<LevelController>.Instance.LevelFailed(LocalUserName, peer.name);
+        LevelController.Instance.LevelFailed(LocalUserName, peer.name);
     }
 
     private IEnumerator LevelFailedPlaySound()
     {
         yield return new WaitForSeconds(1f);
-        PersistentSingleton<MultiplayerHandler>.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelFailedSound);
+        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelFailedSound);
     }
 
     private IEnumerator LevelSuccessPlaySound()
     {
         yield return new WaitForSeconds(1f);
-        PersistentSingleton<MultiplayerHandler>.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelSuccessSound);
+        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelSuccessSound);
     }
 
     public void PeerLevelFinished()
@@ -529,12 +529,12 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         SearchingPeerScreen.SetActive(false);
         searchingForPeer = false;
         peerFound = false;
-        PersistentSingleton<LevelController>.Instance.ContinueSplash.SetActive(false);
-        PersistentSingleton<LevelController>.Instance.GameCompleteSplash.SetActive(false);
-        PersistentSingleton<LevelController>.Instance.RestartSplash.SetActive(false);
-        PersistentSingleton<LevelController>.Instance.LoadingScreen.SetActive(false);
+        LevelController.Instance.ContinueSplash.SetActive(false);
+        LevelController.Instance.GameCompleteSplash.SetActive(false);
+        LevelController.Instance.RestartSplash.SetActive(false);
+        LevelController.Instance.LoadingScreen.SetActive(false);
         MainMenu.SetActive(true);
-        PersistentSingleton<AdMobInterstitial>.Instance.failCount = 0;
+        AdMobInterstitial.Instance.failCount = 0;
         PhotonHelper.Disconnect();
         // Offline mode is turned off again so a later online game can connect after single player
         // set it on.
@@ -684,14 +684,14 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     public IEnumerator RestartLevelCo()
     {
-        PersistentSingleton<LevelController>.Instance.RestartLoading.SetActive(true);
+        LevelController.Instance.RestartLoading.SetActive(true);
         yield return new WaitForSeconds(1f);
         RestartLevel();
     }
 
     public IEnumerator NextLevelCo()
     {
-        PersistentSingleton<LevelController>.Instance.NextLevelLoading.SetActive(true);
+        LevelController.Instance.NextLevelLoading.SetActive(true);
         yield return new WaitForSeconds(3f);
         NextLevel();
     }
@@ -722,13 +722,13 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         }
         if (!_isSinglePlayer) {
             DetermineMyCharacter();
-            PersistentSingleton<LevelController>.Instance.LoadingPeerDataIndicator.SetActive(true);
+            LevelController.Instance.LoadingPeerDataIndicator.SetActive(true);
         } else {
             LevelScreen.SetActive(false);
             MainMenu.SetActive(false);
             ArrowGroup.SetActive(true);
             ButtonGroup.SetActive(true);
-            PersistentSingleton<LevelController>.Instance.LoadingScreen.SetActive(false);
+            LevelController.Instance.LoadingScreen.SetActive(false);
             CountTime();
             ResetPlayer();
         }
@@ -736,15 +736,15 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     private void LevelFinished()
     {
-        PersistentSingleton<AdMobInterstitial>.Instance.ShowInterstitialAd(false);
+        AdMobInterstitial.Instance.ShowInterstitialAd(false);
         // Finishing adds a flat 100 points to whatever time has left; a run ended at 70 scores
         // 170.
         currentScore += 100;
         StartCoroutine(LevelSuccessPlaySound());
         if (!_isSinglePlayer) {
-            PersistentSingleton<LevelController>.Instance.LevelFinished(LocalUserName, peer.name, currentScore);
+            LevelController.Instance.LevelFinished(LocalUserName, peer.name, currentScore);
         } else {
-            PersistentSingleton<LevelController>.Instance.LevelFinished(string.Empty, string.Empty, currentScore);
+            LevelController.Instance.LevelFinished(string.Empty, string.Empty, currentScore);
         }
     }
 
@@ -776,7 +776,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     public void RestartLevel()
     {
         ClearLevelStuff();
-        PersistentSingleton<LevelController>.Instance.LoadLevel(UserGameData[currentLevel].levelName);
+        LevelController.Instance.LoadLevel(UserGameData[currentLevel].levelName);
     }
 
     public void NextLevel()
@@ -785,14 +785,14 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         currentLevel++;
         // currentLevel is advanced before indexing, so finishing the last entry of UserGameData
         // would index past its end.
-        PersistentSingleton<LevelController>.Instance.LoadLevel(UserGameData[currentLevel].levelName);
+        LevelController.Instance.LoadLevel(UserGameData[currentLevel].levelName);
     }
 
     private void PlayButtonPressed()
     {
         _isSinglePlayer = false;
         GoogleAnalytics.Client.SendScreenHit("LevelSelection");
-        PersistentSingleton<LevelController>.Instance.RefreshLevelItems();
+        LevelController.Instance.RefreshLevelItems();
         LevelScreen.SetActive(true);
     }
 
@@ -800,7 +800,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     {
         _isSinglePlayer = true;
         GoogleAnalytics.Client.SendScreenHit("LevelSelection");
-        PersistentSingleton<LevelController>.Instance.RefreshLevelItems();
+        LevelController.Instance.RefreshLevelItems();
         LevelScreen.SetActive(true);
     }
 
@@ -856,7 +856,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         Destroy(Peer.gameObject);
         ThisPlayer = ((GameObject)Instantiate(this.PlayerPrefabs[character], t1.position, t1.rotation)).GetComponent<CorgiController>();
         ThisPlayer.Tick += this.ThisPlayer_Tick;
-        PersistentSingleton<GameManager>.Instance.Player = this.ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
+        GameManager.Instance.Player = this.ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         this.myCharacter = character;
         Peer = ((GameObject)Instantiate(this.PeerPrefabs[peerCharacter], t0.position, t0.rotation)).GetComponent<CorgiControllerMultiplayer>();
         Destroy(Peer.gameObject.GetComponent<Rigidbody2D>());
@@ -906,11 +906,11 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     private void StartLevelThingies()
     {
-        PersistentSingleton<LevelController>.Instance.LoadingScreen.SetActive(true);
-        PersistentSingleton<LevelController>.Instance.LoadingLevelIndicator.SetActive(true);
+        LevelController.Instance.LoadingScreen.SetActive(true);
+        LevelController.Instance.LoadingLevelIndicator.SetActive(true);
         MainMenu.SetActive(false);
         LevelScreen.SetActive(false);
-        PersistentSingleton<LevelController>.Instance.LoadLevel(UserGameData[currentLevel].levelName);
+        LevelController.Instance.LoadLevel(UserGameData[currentLevel].levelName);
     }
 
     private void HandleActionDataReceived(byte eventcode, object content, int senderid)
@@ -935,24 +935,24 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
                     Peer.HandleMessage(message);
                     break;
                 case PeerMessageType.Object:
-                    PersistentSingleton<GameManager>.Instance.PeerObjectMoved(message.objectMessage);
+                    GameManager.Instance.PeerObjectMoved(message.objectMessage);
                     break;
                 case PeerMessageType.Action:
                     switch (message.actionMessage.messagetype) {
                         case ActionMessageType.ActivateObjectsWithColor:
-                            PersistentSingleton<GameManager>.Instance.PeerLeverActivated(message.actionMessage.message);
+                            GameManager.Instance.PeerLeverActivated(message.actionMessage.message);
                             break;
                         case ActionMessageType.DeactivateObjectsWithColor:
-                            PersistentSingleton<GameManager>.Instance.PeerLeverDeactivated(message.actionMessage.message);
+                            GameManager.Instance.PeerLeverDeactivated(message.actionMessage.message);
                             break;
                         case ActionMessageType.GateOpened:
-                            PersistentSingleton<GameManager>.Instance.PeerGateOpened(message.actionMessage.message);
+                            GameManager.Instance.PeerGateOpened(message.actionMessage.message);
                             break;
                         case ActionMessageType.GateClosed:
-                            PersistentSingleton<GameManager>.Instance.PeerGateClosed(message.actionMessage.message);
+                            GameManager.Instance.PeerGateClosed(message.actionMessage.message);
                             break;
                         case ActionMessageType.CollectedDiamond:
-                            PersistentSingleton<GameManager>.Instance.PeerCollectedDiamond(message.actionMessage.message);
+                            GameManager.Instance.PeerCollectedDiamond(message.actionMessage.message);
                             break;
                         default:
                             break;

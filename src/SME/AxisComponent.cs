@@ -20,9 +20,9 @@ namespace SME
         private void Awake()
         {
             // Handles live on the axis layer so the gizmo raycasts find them
-            if (Singleton<SnappyMapEditor>.Instance != null)
+            if (SnappyMapEditor.Instance != null)
             {
-                gameObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.axisLayer);
+                gameObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance.axisLayer);
             }
             DeselectAxis();
         }

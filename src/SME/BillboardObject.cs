@@ -12,7 +12,7 @@ namespace SME
 
         private void Start()
         {
-            if (Singleton<SnappyMapEditor>.Instance.IsInPlayMode() && onlyShowInEditMode)
+            if (SnappyMapEditor.Instance.IsInPlayMode() && onlyShowInEditMode)
             {
                 Destroy(this.gameObject);
             }

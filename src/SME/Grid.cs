@@ -16,8 +16,8 @@ namespace SME
         protected override void Awake()
         {
             base.Awake();
-            gameObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance != null ?
-                Singleton<SnappyMapEditor>.Instance.obstructionLayer : "SME_Obstruction");
+            gameObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance != null ?
+                SnappyMapEditor.Instance.obstructionLayer : "SME_Obstruction");
             SetGridSize(width, height);
         }
 
@@ -73,7 +73,7 @@ namespace SME
         // Grid-local volume a piece must fit in: the footprint from the plane up to mapMaxSize
         public Bounds GetBounds()
         {
-            float top = Singleton<SnappyMapEditor>.Instance != null ? Singleton<SnappyMapEditor>.Instance.mapMaxSize : 500;
+            float top = SnappyMapEditor.Instance != null ? SnappyMapEditor.Instance.mapMaxSize : 500;
             return new Bounds(new Vector3(0f, top / 2f, 0f), new Vector3(width, top, height));
         }
     }

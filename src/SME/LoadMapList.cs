@@ -33,7 +33,7 @@ namespace SME
         public void DisplayPrefabGroupList()
         {
             int i = 0;
-            foreach (KeyValuePair<string, Map> m in Singleton<SnappyMapEditor>.Instance.mapManager.GetMaps(true))
+            foreach (KeyValuePair<string, Map> m in SnappyMapEditor.Instance.mapManager.GetMaps(true))
             {
                 GameObject newOption = Instantiate(mapOptionButton);
                 newOption.GetComponent<Toggle>().group = toggleGroup;
@@ -85,7 +85,7 @@ namespace SME
                         lastOption = t;
                         // The map is found again by its displayed name, so the label text must
                         // match the map's stored name exactly.
-                        Singleton<MapEditorUIManager>.Instance.SelectMap(t.GetComponentInChildren<Text>().text);
+                        MapEditorUIManager.Instance.SelectMap(t.GetComponentInChildren<Text>().text);
                     }
                     break;
                 }
@@ -107,7 +107,7 @@ namespace SME
             // Nothing is loaded when no toggle is checked, for example when no maps exist.
             if (selectedName != null)
             {
-                Singleton<MapEditorUIManager>.Instance.ConfirmLoadMap(selectedName);
+                MapEditorUIManager.Instance.ConfirmLoadMap(selectedName);
             }
         }
     }

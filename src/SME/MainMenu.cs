@@ -44,7 +44,7 @@ namespace SME
             maps = new List<Map>();
             mapIndex = 0;
 
-            foreach (KeyValuePair<string, Map> m in Singleton<SnappyMapEditor>.Instance.mapManager.GetMaps(true))
+            foreach (KeyValuePair<string, Map> m in SnappyMapEditor.Instance.mapManager.GetMaps(true))
             {
                 maps.Add(m.Value);
             }

@@ -28,7 +28,7 @@ namespace SME
         {
             if (useGridSizeForBounds)
             {
-                while (Singleton<Grid>.Instance == null)
+                while (Grid.Instance == null)
                 {
                     yield return new WaitForEndOfFrame();
                 }
@@ -121,7 +121,7 @@ namespace SME
         // Centred on the origin: the grid's width along x, its height along z.
         public void UseGridSizeForBounds()
         {
-            Vector2 size = Singleton<Grid>.Instance.GetGridSize();
+            Vector2 size = Grid.Instance.GetGridSize();
             SetBounds(0 - (int)size.x / 2, (int)size.x / 2, 0 - (int)size.y / 2, (int)size.y / 2);
         }
     }

@@ -34,7 +34,7 @@ namespace SME {
 			_camera.orthographic = true;
 
 			if(useGridSizeForBounds) {
-				while(Singleton<Grid2D>.Instance == null) {
+				while(Grid2D.Instance == null) {
 					yield return new WaitForEndOfFrame();
 				}
 				UseGridSizeForBounds();
@@ -119,7 +119,7 @@ namespace SME {
 		}
 
 		public void UseGridSizeForBounds() {
-			Vector2 size = Singleton<Grid2D>.Instance.GetGridSize();
+			Vector2 size = Grid2D.Instance.GetGridSize();
 			// Centres the bounds on the origin; integer division drops odd halves, e.g. a width of
 			// 11 gives -5 to 5.
 			SetBounds(0 - (int)size.x / 2, (int)size.x / 2, 0 - (int)size.y / 2, (int)size.y / 2);

@@ -93,11 +93,11 @@ namespace SME
             rotateColorBlock = rotate.colors;
             deleteColorBlock = delete.colors;
 
-            if (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Simple)
+            if (SnappyMapEditor.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Simple)
             {
                 simpleMode.Select();
             }
-            else if (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Advanced)
+            else if (SnappyMapEditor.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Advanced)
             {
                 advancedMode.Select();
             }
@@ -141,7 +141,7 @@ namespace SME
                     int width;
                     if (int.TryParse(widthValueLabel.text, out width))
                     {
-                        widthSlider.value = Mathf.Clamp(width, Singleton<SnappyMapEditor>.Instance.mapMinSize, Singleton<SnappyMapEditor>.Instance.mapMaxSize);
+                        widthSlider.value = Mathf.Clamp(width, SnappyMapEditor.Instance.mapMinSize, SnappyMapEditor.Instance.mapMaxSize);
                     }
                 }
                 else
@@ -156,7 +156,7 @@ namespace SME
                     int height;
                     if (int.TryParse(heightValueLabel.text, out height))
                     {
-                        heightSlider.value = Mathf.Clamp(height, Singleton<SnappyMapEditor>.Instance.mapMinSize, Singleton<SnappyMapEditor>.Instance.mapMaxSize);
+                        heightSlider.value = Mathf.Clamp(height, SnappyMapEditor.Instance.mapMinSize, SnappyMapEditor.Instance.mapMaxSize);
                     }
                 }
                 else
@@ -169,7 +169,7 @@ namespace SME
             {
                 // The active mode's button shows its highlighted colour as its normal colour; all
                 // other buttons get back their stored colours.
-                if (Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.viewing)
+                if (SnappyMapEditor.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.viewing)
                 {
                     selectedColorBlock = viewButtonColorBlock;
                     selectedColorBlock.normalColor = viewButtonColorBlock.highlightedColor;
@@ -180,7 +180,7 @@ namespace SME
                     viewButton.colors = viewButtonColorBlock;
                 }
 
-                if (Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.deleting)
+                if (SnappyMapEditor.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.deleting)
                 {
                     selectedColorBlock = deleteButtonColorBlock;
                     selectedColorBlock.normalColor = deleteButtonColorBlock.highlightedColor;
@@ -193,8 +193,8 @@ namespace SME
 
                 // Editing and placing share the edit button, since choosing an object puts the
                 // simple controller into placing.
-                if (Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.editing ||
-                    Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.placing)
+                if (SnappyMapEditor.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.editing ||
+                    SnappyMapEditor.Instance.simpleObjectPlacementController.GetState() == SimpleObjectPlacementController.State.placing)
                 {
                     selectedColorBlock = editButtonColorBlock;
                     selectedColorBlock.normalColor = editButtonColorBlock.highlightedColor;
@@ -208,7 +208,7 @@ namespace SME
 
             if (optionsPanelAdvanced.activeInHierarchy)
             {
-                if (Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.viewing)
+                if (SnappyMapEditor.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.viewing)
                 {
                     selectedColorBlock = viewColorBlock;
                     selectedColorBlock.normalColor = viewColorBlock.highlightedColor;
@@ -219,7 +219,7 @@ namespace SME
                     view.colors = viewColorBlock;
                 }
 
-                if (Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.deleting)
+                if (SnappyMapEditor.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.deleting)
                 {
                     selectedColorBlock = deleteColorBlock;
                     selectedColorBlock.normalColor = deleteColorBlock.highlightedColor;
@@ -230,7 +230,7 @@ namespace SME
                     delete.colors = deleteColorBlock;
                 }
 
-                if (Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.moving)
+                if (SnappyMapEditor.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.moving)
                 {
                     selectedColorBlock = moveColorBlock;
                     selectedColorBlock.normalColor = moveColorBlock.highlightedColor;
@@ -241,7 +241,7 @@ namespace SME
                     move.colors = moveColorBlock;
                 }
 
-                if (Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.rotating)
+                if (SnappyMapEditor.Instance.advancedObjectPlacementController.GetState() == AdvancedObjectPlacementController.State.rotating)
                 {
                     selectedColorBlock = rotateColorBlock;
                     selectedColorBlock.normalColor = rotateColorBlock.highlightedColor;
@@ -259,7 +259,7 @@ namespace SME
             {
                 Debug.Log("Map Preview Image Set!");
                 mapPreviewImagePanel.SetActive(false);
-                Singleton<SnappyMapEditor>.Instance.mapManager.TakeMapPreviewImage(AssignMapPreviewImage);
+                SnappyMapEditor.Instance.mapManager.TakeMapPreviewImage(AssignMapPreviewImage);
             }
         }
 
@@ -285,7 +285,7 @@ namespace SME
         {
             objectsPanel.SetActive(true);
             // Any method other than Simple shows the advanced options.
-            if (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Simple)
+            if (SnappyMapEditor.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Simple)
             {
                 optionsPanelSimple.SetActive(true);
             }
@@ -339,11 +339,11 @@ namespace SME
         protected virtual void HandleFocusOnObjectEvent(InputManager.ButtonStatus status)
         {
             // Focusing on an object only works in advanced mode and with a current object.
-            if (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Advanced)
+            if (SnappyMapEditor.Instance.GetPlacementMethod() == SnappyMapEditor.PlacementMethod.Advanced)
             {
-                if (Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetCurrentObject() != null)
+                if (SnappyMapEditor.Instance.advancedObjectPlacementController.GetCurrentObject() != null)
                 {
-                    Singleton<MapEditorCamera>.Instance.LookAt(Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.GetCurrentObject().transform.position);
+                    MapEditorCamera.Instance.LookAt(SnappyMapEditor.Instance.advancedObjectPlacementController.GetCurrentObject().transform.position);
                 }
             }
         }
@@ -352,28 +352,28 @@ namespace SME
         {
             // In simple mode a chosen object is placed right away; in advanced mode it starts out
             // being moved.
-            switch (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod())
+            switch (SnappyMapEditor.Instance.GetPlacementMethod())
             {
                 case SnappyMapEditor.PlacementMethod.Simple:
-                    Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.placing);
-                    Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.CreateObject(objectName);
+                    SnappyMapEditor.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.placing);
+                    SnappyMapEditor.Instance.simpleObjectPlacementController.CreateObject(objectName);
                     break;
                 case SnappyMapEditor.PlacementMethod.Advanced:
-                    Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.moving);
-                    Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.CreateObject(objectName);
+                    SnappyMapEditor.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.moving);
+                    SnappyMapEditor.Instance.advancedObjectPlacementController.CreateObject(objectName);
                     break;
             }
         }
 
         public virtual void ViewMode()
         {
-            switch (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod())
+            switch (SnappyMapEditor.Instance.GetPlacementMethod())
             {
                 case SnappyMapEditor.PlacementMethod.Simple:
-                    Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.viewing);
+                    SnappyMapEditor.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.viewing);
                     break;
                 case SnappyMapEditor.PlacementMethod.Advanced:
-                    Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.viewing);
+                    SnappyMapEditor.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.viewing);
                     break;
             }
         }
@@ -384,40 +384,40 @@ namespace SME
         /// </summary>
         public virtual void EditMode()
         {
-            Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.editing);
+            SnappyMapEditor.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.editing);
         }
 
         public virtual void DeleteMode()
         {
-            switch (Singleton<SnappyMapEditor>.Instance.GetPlacementMethod())
+            switch (SnappyMapEditor.Instance.GetPlacementMethod())
             {
                 case SnappyMapEditor.PlacementMethod.Simple:
-                    Singleton<SnappyMapEditor>.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.deleting);
+                    SnappyMapEditor.Instance.simpleObjectPlacementController.SetState(SimpleObjectPlacementController.State.deleting);
                     break;
                 case SnappyMapEditor.PlacementMethod.Advanced:
-                    Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.deleting);
+                    SnappyMapEditor.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.deleting);
                     break;
             }
         }
 
         public virtual void MoveMode()
         {
-            Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.moving);
+            SnappyMapEditor.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.moving);
         }
 
         public virtual void RotateMode()
         {
-            Singleton<SnappyMapEditor>.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.rotating);
+            SnappyMapEditor.Instance.advancedObjectPlacementController.SetState(AdvancedObjectPlacementController.State.rotating);
         }
 
         public virtual void SwitchToSimpleMode()
         {
-            Singleton<SnappyMapEditor>.Instance.SetPlacementMethod(SnappyMapEditor.PlacementMethod.Simple);
+            SnappyMapEditor.Instance.SetPlacementMethod(SnappyMapEditor.PlacementMethod.Simple);
         }
 
         public virtual void SwitchToAdvancedMode()
         {
-            Singleton<SnappyMapEditor>.Instance.SetPlacementMethod(SnappyMapEditor.PlacementMethod.Advanced);
+            SnappyMapEditor.Instance.SetPlacementMethod(SnappyMapEditor.PlacementMethod.Advanced);
         }
 
         public virtual void PrefabGroupsPanel()
@@ -447,11 +447,11 @@ namespace SME
             DisableAllPanels();
 
             // Slider limits are set from the editor's size range each time the panel opens.
-            widthSlider.minValue = (float)Singleton<SnappyMapEditor>.Instance.mapMinSize;
-            widthSlider.maxValue = (float)Singleton<SnappyMapEditor>.Instance.mapMaxSize;
+            widthSlider.minValue = (float)SnappyMapEditor.Instance.mapMinSize;
+            widthSlider.maxValue = (float)SnappyMapEditor.Instance.mapMaxSize;
 
-            heightSlider.minValue = (float)Singleton<SnappyMapEditor>.Instance.mapMinSize;
-            heightSlider.maxValue = (float)Singleton<SnappyMapEditor>.Instance.mapMaxSize;
+            heightSlider.minValue = (float)SnappyMapEditor.Instance.mapMinSize;
+            heightSlider.maxValue = (float)SnappyMapEditor.Instance.mapMaxSize;
 
             newMapPanel.SetActive(true);
         }
@@ -481,10 +481,10 @@ namespace SME
 
         public virtual void CreateNewMap()
         {
-            Singleton<Grid>.Instance.SetGridSize((int)widthSlider.value, (int)heightSlider.value);
-            Singleton<Grid>.Instance.ShowGrid();
-            Singleton<SnappyMapEditor>.Instance.mapManager.ClearMap();
-            Singleton<MapEditorCamera>.Instance.UseGridSizeForBounds();
+            Grid.Instance.SetGridSize((int)widthSlider.value, (int)heightSlider.value);
+            Grid.Instance.ShowGrid();
+            SnappyMapEditor.Instance.mapManager.ClearMap();
+            MapEditorCamera.Instance.UseGridSizeForBounds();
 
             currentMapAttributes = new MapAttributes();
 
@@ -507,7 +507,7 @@ namespace SME
                 return;
             }
 
-            if (Singleton<SnappyMapEditor>.Instance.mapManager.IsMapValid())
+            if (SnappyMapEditor.Instance.mapManager.IsMapValid())
             {
                 currentMapAttributes.mapName = mapNameInput.text;
                 currentMapAttributes.mapAuthor = mapAuthorInput.text;
@@ -515,9 +515,9 @@ namespace SME
                 currentMapAttributes.mapPreviewImage = (Texture2D)savePreviewImage.texture;
                 // The size is read from the grid at save time, so it matches the grid as it is
                 // now.
-                currentMapAttributes.mapSize = Singleton<Grid>.Instance.GetGridSize();
+                currentMapAttributes.mapSize = Grid.Instance.GetGridSize();
 
-                Singleton<SnappyMapEditor>.Instance.mapManager.SaveMap(currentMapAttributes);
+                SnappyMapEditor.Instance.mapManager.SaveMap(currentMapAttributes);
 
                 DisableAllPanels();
                 EnableDefaultPanels();
@@ -526,7 +526,7 @@ namespace SME
             {
                 // On an invalid map the camera moves to the first invalid object and saving stays
                 // disabled until the panel is opened again.
-                Singleton<MapEditorCamera>.Instance.LookAt(Singleton<SnappyMapEditor>.Instance.mapManager.GetInvalidObjects()[0].transform.position);
+                MapEditorCamera.Instance.LookAt(SnappyMapEditor.Instance.mapManager.GetInvalidObjects()[0].transform.position);
                 invalidMapLabel.enabled = true;
                 saveMapButton.interactable = false;
             }
@@ -546,10 +546,10 @@ namespace SME
             // The four borders frame a centred gap the size of the preview; with a 1080 high
             // screen and a 400 high preview each strip is 340 tall. The 9000 length spans the
             // whole screen the other way.
-            topBorder.sizeDelta = new Vector2(9000, Screen.height / 2 - (Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight / 2));
-            bottomBorder.sizeDelta = new Vector2(9000, Screen.height / 2 - (Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight / 2));
-            leftBorder.sizeDelta = new Vector2(Screen.width / 2 - (Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth / 2), 9000);
-            rightBorder.sizeDelta = new Vector2(Screen.width / 2 - (Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth / 2), 9000);
+            topBorder.sizeDelta = new Vector2(9000, Screen.height / 2 - (SnappyMapEditor.Instance.mapPreviewImageHeight / 2));
+            bottomBorder.sizeDelta = new Vector2(9000, Screen.height / 2 - (SnappyMapEditor.Instance.mapPreviewImageHeight / 2));
+            leftBorder.sizeDelta = new Vector2(Screen.width / 2 - (SnappyMapEditor.Instance.mapPreviewImageWidth / 2), 9000);
+            rightBorder.sizeDelta = new Vector2(Screen.width / 2 - (SnappyMapEditor.Instance.mapPreviewImageWidth / 2), 9000);
 
             isTakingMapPreview = true;
         }
@@ -568,9 +568,9 @@ namespace SME
             {
                 // The map is cleared before loading, and its attributes are read right away, while
                 // OnMapLoaded runs later through the callback.
-                Singleton<SnappyMapEditor>.Instance.mapManager.ClearMap();
-                Singleton<SnappyMapEditor>.Instance.mapManager.LoadMap(selectedMapName, true, OnMapLoaded);
-                currentMapAttributes = Singleton<SnappyMapEditor>.Instance.mapManager.GetMap(selectedMapName).GetMapAttributes();
+                SnappyMapEditor.Instance.mapManager.ClearMap();
+                SnappyMapEditor.Instance.mapManager.LoadMap(selectedMapName, true, OnMapLoaded);
+                currentMapAttributes = SnappyMapEditor.Instance.mapManager.GetMap(selectedMapName).GetMapAttributes();
                 // The selection is reset so a repeat LoadMap call without a new choice does
                 // nothing.
                 selectedMapName = string.Empty;
@@ -585,8 +585,8 @@ namespace SME
             Debug.Log("Map loaded: " + success + "   " + msg);
             // The grid and camera bounds are refreshed once the load reports back, whether it
             // succeeded or failed.
-            Singleton<Grid>.Instance.ShowGrid();
-            Singleton<MapEditorCamera>.Instance.UseGridSizeForBounds();
+            Grid.Instance.ShowGrid();
+            MapEditorCamera.Instance.UseGridSizeForBounds();
         }
 
         public virtual void CancelLoadMap()
@@ -597,7 +597,7 @@ namespace SME
 
         public virtual void SelectMap(string mapName)
         {
-            MapAttributes mapAttributes = Singleton<SnappyMapEditor>.Instance.mapManager.GetMap(mapName).GetMapAttributes();
+            MapAttributes mapAttributes = SnappyMapEditor.Instance.mapManager.GetMap(mapName).GetMapAttributes();
             loadMapName.text = mapAttributes.mapName;
             loadMapAuthor.text = mapAttributes.mapAuthor;
             loadMapDescription.text = mapAttributes.mapDescription;

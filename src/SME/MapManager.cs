@@ -28,7 +28,7 @@ namespace SME
         protected virtual void Start()
         {
             // Instantiate grid prefab if not already instantiated
-            if (gridPrefab != null && Singleton<Grid>.Instance == null)
+            if (gridPrefab != null && Grid.Instance == null)
             {
                 // Only one grid is created: skipped when a Grid singleton already exists or no
                 // prefab is assigned.
@@ -112,7 +112,7 @@ namespace SME
         protected virtual void LoadMapsFromResources()
         {
             // The map texts in the editor's map folder, relative to the resources folder ("Maps").
-            string path = Singleton<SnappyMapEditor>.Instance.mapDirectoryEditor.Substring(Singleton<SnappyMapEditor>.Instance.resourcesDirectory.Length).Trim('/');
+            string path = SnappyMapEditor.Instance.mapDirectoryEditor.Substring(SnappyMapEditor.Instance.resourcesDirectory.Length).Trim('/');
 
             foreach (TextAsset text in Resources.LoadAll(path, typeof(TextAsset)))
             {
@@ -134,7 +134,7 @@ namespace SME
 			// before the directory is read.
 			maps.Clear();
 
-            string dir = Singleton<SnappyMapEditor>.Instance.mapDirectoryBuild;
+            string dir = SnappyMapEditor.Instance.mapDirectoryBuild;
 
             DirectoryInfo info = new DirectoryInfo(dir);
             if (!info.Exists)
@@ -145,7 +145,7 @@ namespace SME
 			{
 				// The extension is lowercased before comparing, so mapFileExtension must be
 				// configured in lowercase to match.
-				if (fInfo.Extension.ToLower().Equals(Singleton<SnappyMapEditor>.Instance.mapFileExtension))
+				if (fInfo.Extension.ToLower().Equals(SnappyMapEditor.Instance.mapFileExtension))
                 {
                     //Load Map String
                     StreamReader reader = fInfo.OpenText();
@@ -241,7 +241,7 @@ namespace SME
         // Takes a screenshot of the center of the screen with the size of the map preview image.
         public virtual void TakeMapPreviewImage(Action<Texture2D> textureCallback)
         {
-            Texture2D tex = new Texture2D(Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth, Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight);
+            Texture2D tex = new Texture2D(SnappyMapEditor.Instance.mapPreviewImageWidth, SnappyMapEditor.Instance.mapPreviewImageHeight);
 
             StartCoroutine(TakeScreenshotCoroutine(textureCallback, tex));
         }
@@ -254,14 +254,14 @@ namespace SME
 
             // Centred crop: with a 1920x1080 screen and a 400x300 preview the rect starts at (760,
             // 390).
-            tex.ReadPixels(new Rect(Screen.width / 2 - Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth / 2, Screen.height / 2 - Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight / 2, Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth, Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight), 0, 0);
+            tex.ReadPixels(new Rect(Screen.width / 2 - SnappyMapEditor.Instance.mapPreviewImageWidth / 2, Screen.height / 2 - SnappyMapEditor.Instance.mapPreviewImageHeight / 2, SnappyMapEditor.Instance.mapPreviewImageWidth, SnappyMapEditor.Instance.mapPreviewImageHeight), 0, 0);
             tex.Apply();
 
             // Forces alpha to 1 so transparent parts of the frame buffer do not make the preview
             // see-through.
-            for (int x = 0; x < Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth; x++)
+            for (int x = 0; x < SnappyMapEditor.Instance.mapPreviewImageWidth; x++)
             {
-                for (int y = 0; y < Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight; y++)
+                for (int y = 0; y < SnappyMapEditor.Instance.mapPreviewImageHeight; y++)
                 {
                     tex.SetPixel(x, y, new Color(tex.GetPixel(x, y).r, tex.GetPixel(x, y).g, tex.GetPixel(x, y).b, 1));
                 }
@@ -284,14 +284,14 @@ namespace SME
             // mapDirectoryEditor is expected to begin with the "Assets" folder name that dataPath
             // already ends in.
             if (Application.isEditor)
-                writer = XmlWriter.Create(Application.dataPath + Singleton<SnappyMapEditor>.Instance.mapDirectoryEditor.Substring(6) + "/" + attributes.mapName.Trim() + Singleton<SnappyMapEditor>.Instance.mapFileExtension, xmlSettings);
+                writer = XmlWriter.Create(Application.dataPath + SnappyMapEditor.Instance.mapDirectoryEditor.Substring(6) + "/" + attributes.mapName.Trim() + SnappyMapEditor.Instance.mapFileExtension, xmlSettings);
             else
             {
-                if (!Directory.Exists(Application.dataPath + Singleton<SnappyMapEditor>.Instance.mapDirectoryBuild))
-                    Directory.CreateDirectory(Application.dataPath + Singleton<SnappyMapEditor>.Instance.mapDirectoryBuild);
+                if (!Directory.Exists(Application.dataPath + SnappyMapEditor.Instance.mapDirectoryBuild))
+                    Directory.CreateDirectory(Application.dataPath + SnappyMapEditor.Instance.mapDirectoryBuild);
                 // The file name comes from the trimmed map name, so saving again under the same
                 // name overwrites the file.
-                writer = XmlWriter.Create(Application.dataPath + Singleton<SnappyMapEditor>.Instance.mapDirectoryBuild + "/" + attributes.mapName.Trim() + Singleton<SnappyMapEditor>.Instance.mapFileExtension, xmlSettings);
+                writer = XmlWriter.Create(Application.dataPath + SnappyMapEditor.Instance.mapDirectoryBuild + "/" + attributes.mapName.Trim() + SnappyMapEditor.Instance.mapFileExtension, xmlSettings);
             }
 
             writer.WriteStartDocument();
@@ -330,11 +330,11 @@ namespace SME
             writer.WriteStartElement("PreviewImage");
 
             writer.WriteStartElement("Width");
-            writer.WriteValue(Singleton<SnappyMapEditor>.Instance.mapPreviewImageWidth);
+            writer.WriteValue(SnappyMapEditor.Instance.mapPreviewImageWidth);
             writer.WriteEndElement();
 
             writer.WriteStartElement("Height");
-            writer.WriteValue(Singleton<SnappyMapEditor>.Instance.mapPreviewImageHeight);
+            writer.WriteValue(SnappyMapEditor.Instance.mapPreviewImageHeight);
             writer.WriteEndElement();
 
             writer.WriteStartElement("Data");
@@ -453,8 +453,8 @@ namespace SME
         protected virtual IEnumerator LoadMapObjects(Map map, bool useLoadBalancing, Action<bool, string> mapLoadedCallback)
         {
             //Reset size of grid to match the map size
-            if (Singleton<Grid>.Instance != null)
-                Singleton<Grid>.Instance.SetGridSize((int)map.GetMapSize().x, (int)map.GetMapSize().y);
+            if (Grid.Instance != null)
+                Grid.Instance.SetGridSize((int)map.GetMapSize().x, (int)map.GetMapSize().y);
 
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.XmlResolver = null;
@@ -472,7 +472,7 @@ namespace SME
             foreach (XmlNode prefab in prefabs)
             {
                 //Load balances the loading of the scene so that the frame rate doesnt completely drop to 0 during loading.
-                if (useLoadBalancing && Time.realtimeSinceStartup - timeDifference > Singleton<SnappyMapEditor>.Instance.loadingMaxFrameTime / 1000)
+                if (useLoadBalancing && Time.realtimeSinceStartup - timeDifference > SnappyMapEditor.Instance.loadingMaxFrameTime / 1000)
                 {
                     yield return new WaitForEndOfFrame();
                     timeDifference = Time.realtimeSinceStartup;
@@ -561,7 +561,7 @@ namespace SME
 
                 // The saved name is split on the first divider into group and prefab name to look
                 // up the editor prefab.
-                prefabToInstantiate = Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
+                prefabToInstantiate = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
 
                 if (prefabToInstantiate == null)
                 {

@@ -9,7 +9,7 @@ namespace SME {
 	[ExecuteInEditMode]
 	public class MapManager2D : MapManager {
 		protected override void Start() {
-			if (gridPrefab != null && Singleton<Grid2D>.Instance == null) {
+			if (gridPrefab != null && Grid2D.Instance == null) {
 				gridInstance = gridPrefab.Instantiate(Vector3.zero, Quaternion.identity);
 				gridInstance.transform.parent = transform;
 				gridInstance.GetComponent<Grid2D>().HideGrid();
@@ -50,8 +50,8 @@ namespace SME {
 		/// work exceeds loadingMaxFrameTime milliseconds.
 		/// </summary>
 		protected override IEnumerator LoadMapObjects(Map map, bool useLoadBalancing, Action<bool, string> mapLoadedCallback) {
-			if (Singleton<Grid2D>.Instance != null)
-				Singleton<Grid2D>.Instance.SetGridSize((int)map.GetMapSize().x, (int)map.GetMapSize().y);
+			if (Grid2D.Instance != null)
+				Grid2D.Instance.SetGridSize((int)map.GetMapSize().x, (int)map.GetMapSize().y);
 			XmlDocument xmlDoc = new XmlDocument();
 			xmlDoc.LoadXml(map.GetXMLData());
 			XmlNodeList prefabs = xmlDoc.SelectNodes ("Map/GameObjects/Prefab");
@@ -62,7 +62,7 @@ namespace SME {
 			{
 				// loadingMaxFrameTime is in milliseconds and realtimeSinceStartup in seconds,
 				// hence the division by 1000.
-				if(useLoadBalancing && (Time.realtimeSinceStartup - timeDifference) > (Singleton<SnappyMapEditor>.Instance.loadingMaxFrameTime / 1000f)) {
+				if(useLoadBalancing && (Time.realtimeSinceStartup - timeDifference) > (SnappyMapEditor.Instance.loadingMaxFrameTime / 1000f)) {
 					yield return new WaitForEndOfFrame();
 					timeDifference = Time.realtimeSinceStartup;
 				}
@@ -123,7 +123,7 @@ namespace SME {
 				
 				// The saved name carries the prefab group, which is split off to look up the
 				// prefab.
-				g = Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
+				g = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
 				
 				if(g == null) {
 					if(mapLoadedCallback != null) {

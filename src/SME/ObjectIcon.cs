@@ -24,7 +24,7 @@ namespace SME
 
         public void IconClicked()
         {
-            Singleton<MapEditorUIManager>.Instance.HandleObjectSelection(label.text);
+            MapEditorUIManager.Instance.HandleObjectSelection(label.text);
         }
     }
 }

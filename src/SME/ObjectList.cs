@@ -25,10 +25,10 @@ namespace SME
 
         private void SetDefaultPrefabGroup()
         {
-            if (Singleton<SnappyMapEditor>.Instance.currentPrefabGroup.name == string.Empty)
+            if (SnappyMapEditor.Instance.currentPrefabGroup.name == string.Empty)
             {
                 // With no group chosen the first group is used, so at least one group must exist.
-                Singleton<SnappyMapEditor>.Instance.currentPrefabGroup = Singleton<SnappyMapEditor>.Instance.prefabGroups[0];
+                SnappyMapEditor.Instance.currentPrefabGroup = SnappyMapEditor.Instance.prefabGroups[0];
             }
         }
 
@@ -36,11 +36,11 @@ namespace SME
         {
             int k = 1; // 1 for first column, 2 for second column
             int counter = 0;
-            foreach (GameObject p in Singleton<SnappyMapEditor>.Instance.prefabManager.GetPrefabsInPrefabGroup(Singleton<SnappyMapEditor>.Instance.currentPrefabGroup.name))
+            foreach (GameObject p in SnappyMapEditor.Instance.prefabManager.GetPrefabsInPrefabGroup(SnappyMapEditor.Instance.currentPrefabGroup.name))
             {
                 ObjectIcon newIcon = Instantiate(prefabButton);
 
-                Texture2D tex = Singleton<SnappyMapEditor>.Instance.prefabManager.GetPrefabIcon(Singleton<SnappyMapEditor>.Instance.currentPrefabGroup.name, p.name);
+                Texture2D tex = SnappyMapEditor.Instance.prefabManager.GetPrefabIcon(SnappyMapEditor.Instance.currentPrefabGroup.name, p.name);
                 Sprite image = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                 newIcon.SetInfo(image, p.name);
 

@@ -16,7 +16,7 @@ namespace SME
 
         private void Awake()
         {
-            if (Singleton<SnappyMapEditor>.Instance.IsInEditMode())
+            if (SnappyMapEditor.Instance.IsInEditMode())
             {
                 if (isActiveInEditMode)
                 {
@@ -27,7 +27,7 @@ namespace SME
                     Destroy(cube);
                 }
             }
-            else if (Singleton<SnappyMapEditor>.Instance.IsInPlayMode())
+            else if (SnappyMapEditor.Instance.IsInPlayMode())
             {
                 if (isActiveInPlayMode)
                 {

@@ -58,7 +58,7 @@ namespace SME
             {
                 // Only axis-layer colliders and the box trigger stay on, so the prefab's own
                 // colliders cannot block placement checks.
-                if (c.gameObject.layer != LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.axisLayer))
+                if (c.gameObject.layer != LayerMask.NameToLayer(SnappyMapEditor.Instance.axisLayer))
                     c.enabled = false;
             }
 
@@ -169,8 +169,8 @@ namespace SME
         {
             // Only obstruction or editing-layer objects with an Obstruction count, and those set
             // to not disturb others are ignored.
-            if (c.gameObject.layer == LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.obstructionLayer) ||
-                c.gameObject.layer == LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.editingLayer))
+            if (c.gameObject.layer == LayerMask.NameToLayer(SnappyMapEditor.Instance.obstructionLayer) ||
+                c.gameObject.layer == LayerMask.NameToLayer(SnappyMapEditor.Instance.editingLayer))
             {
                 if (c.gameObject.GetComponent<Obstruction>() != null && 
                     !c.gameObject.GetComponent<Obstruction>().DoNotDisturbOtherObstructions())
@@ -225,9 +225,9 @@ namespace SME
 
         private bool IsContainedInGrid()
         {
-            Bounds gridBounds = Singleton<Grid>.Instance.GetBounds();
+            Bounds gridBounds = Grid.Instance.GetBounds();
             // Padding by 0.1 lets objects sitting exactly on the grid edge count as contained.
-            return boxCollider.FitsInCube(gridBounds.center + Singleton<Grid>.Instance.transform.position, gridBounds.size + new Vector3(.1f, .1f, .1f));
+            return boxCollider.FitsInCube(gridBounds.center + Grid.Instance.transform.position, gridBounds.size + new Vector3(.1f, .1f, .1f));
         }
     }
 }

@@ -45,7 +45,7 @@ namespace SME {
 			//Disable all colliders except the axis gizmo colliders
 			Collider2D[] cols = GetComponentsInChildren<Collider2D>();
 			foreach(Collider2D col in cols) {
-				if(col.gameObject.layer != LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.axisLayer)) {
+				if(col.gameObject.layer != LayerMask.NameToLayer(SnappyMapEditor.Instance.axisLayer)) {
 					col.enabled = false;
 				}
 			}
@@ -155,7 +155,7 @@ namespace SME {
 			if(c.gameObject.GetComponent<Grid2D>() != null) {
 				return false;
 			}
-			if(c.gameObject.layer == LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.obstructionLayer) || c.gameObject.layer == LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.editingLayer)) {
+			if(c.gameObject.layer == LayerMask.NameToLayer(SnappyMapEditor.Instance.obstructionLayer) || c.gameObject.layer == LayerMask.NameToLayer(SnappyMapEditor.Instance.editingLayer)) {
 				if(c.gameObject.GetComponent<Obstruction2D>() != null && !c.gameObject.GetComponent<Obstruction2D>().DoNotDisturbOtherObstructions()) {
 					return true;
 				}
@@ -202,8 +202,8 @@ namespace SME {
 		/// as inside.
 		/// </summary>
 		bool IsContainedInGrid() {
-			Bounds gridBounds = Singleton<Grid2D>.Instance.GetBounds();
-			return boxCollider.FitsInCube(gridBounds.center + Singleton<Grid2D>.Instance.transform.position, gridBounds.size + new Vector3(.1f, .1f, .1f));
+			Bounds gridBounds = Grid2D.Instance.GetBounds();
+			return boxCollider.FitsInCube(gridBounds.center + Grid2D.Instance.transform.position, gridBounds.size + new Vector3(.1f, .1f, .1f));
 		}
 	}
 }

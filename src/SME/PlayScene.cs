@@ -11,7 +11,7 @@ namespace SME
         {
             // Switches to play mode before the map loads, so pieces created during loading see
             // play mode in their Awake and Start.
-            Singleton<SnappyMapEditor>.Instance.SwitchToPlayMode();
+            SnappyMapEditor.Instance.SwitchToPlayMode();
 
             // The map name is passed from the previous scene through the "SME_MapName" PlayerPrefs
             // key. Without that key nothing loads and the loading screen stays up.
@@ -42,7 +42,7 @@ namespace SME
 
         private void LoadMap(string mapName)
         {
-            Singleton<SnappyMapEditor>.Instance.mapManager.LoadMap(mapName, true, OnDoneLoading);
+            SnappyMapEditor.Instance.mapManager.LoadMap(mapName, true, OnDoneLoading);
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace SME
 
             // Groups are read in list order, so when two groups share a name the first one wins
             // and the later one is skipped with a warning.
-            foreach (PrefabGroup prefabGroup in Singleton<SnappyMapEditor>.Instance.prefabGroups)
+            foreach (PrefabGroup prefabGroup in SnappyMapEditor.Instance.prefabGroups)
             {
                 if (r.ContainsKey(prefabGroup.name))
                 {
@@ -103,7 +103,7 @@ namespace SME
 
         public virtual PrefabGroup GetPrefabGroupByName(string name)
         {
-            foreach (PrefabGroup prefabGroup in Singleton<SnappyMapEditor>.Instance.prefabGroups)
+            foreach (PrefabGroup prefabGroup in SnappyMapEditor.Instance.prefabGroups)
             {
                 if (prefabGroup.name.Equals(name))
                 {
@@ -118,7 +118,7 @@ namespace SME
         {
             List<string> r = new List<string>();
 
-            foreach (PrefabGroup prefabGroup in Singleton<SnappyMapEditor>.Instance.prefabGroups)
+            foreach (PrefabGroup prefabGroup in SnappyMapEditor.Instance.prefabGroups)
             {
                 r.Add(prefabGroup.name);
             }

@@ -151,7 +151,7 @@ namespace SME
                 Ray ray = new Ray(temp, currentObject.transform.position - temp);
                 RaycastHit hit;
 
-                if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.editingLayer)))
+                if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.editingLayer)))
                 {
                     // A hit whose normal rounds to zero on both X and Z (a top or bottom face)
                     // tilts nothing.
@@ -193,7 +193,7 @@ namespace SME
                 Ray ray = new Ray(temp, currentObject.transform.position - temp);
                 RaycastHit hit;
 
-                if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.editingLayer)))
+                if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.editingLayer)))
                 {
                     if (Mathf.RoundToInt(hit.normal.x) != 0)
                     {
@@ -300,10 +300,10 @@ namespace SME
 
             if (prefabGroup == null)
             {
-                prefabGroup = Singleton<SnappyMapEditor>.Instance.currentPrefabGroup.name;
+                prefabGroup = SnappyMapEditor.Instance.currentPrefabGroup.name;
             }
 
-            UnityEngine.GameObject gameObjectToSpawn = Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(prefabGroup,
+            UnityEngine.GameObject gameObjectToSpawn = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(prefabGroup,
                                             PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName));
 
             if (gameObjectToSpawn == null)
@@ -330,7 +330,7 @@ namespace SME
 
             // While it is being placed the piece sits on the editing layer. Because the placement
             // raycasts only hit the obstruction layer, the mouse ray never hits the piece itself.
-            currentObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.editingLayer);
+            currentObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance.editingLayer);
             currentState = State.placing;
         }
 
@@ -342,10 +342,10 @@ namespace SME
             {
                 // Moving the piece to the obstruction layer makes it a surface that later pieces
                 // can snap against.
-                currentObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.obstructionLayer);
+                currentObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance.obstructionLayer);
 
                 currentObject.GetComponent<PlacementObstruction>().Deselect();
-                currentObject.transform.parent = Singleton<SnappyMapEditor>.Instance.mapManager.GetMapRoot().transform;
+                currentObject.transform.parent = SnappyMapEditor.Instance.mapManager.GetMapRoot().transform;
 
                 // Spawns the next copy right away so several pieces can be placed in a row. When
                 // the placed piece came from Edit, SetState(editing) destroys that new copy again.
@@ -366,7 +366,7 @@ namespace SME
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
 
-            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer)))
+            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer)))
             {
                 // Pieces that carry a Grid component are never picked up by Edit or Delete, and
                 // are never highlighted.
@@ -395,7 +395,7 @@ namespace SME
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
 
-            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer)))
+            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer)))
             {
                 if (hit.transform.gameObject.GetComponent<Grid>() != null)
                 {
@@ -419,7 +419,7 @@ namespace SME
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
 
-            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer)))
+            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer)))
             {
                 if (hit.transform.gameObject.GetComponent<Grid>() != null)
                 {
@@ -459,7 +459,7 @@ namespace SME
             // Snaps the piece flush against the face under the cursor. The offset along the face
             // normal is half of each piece's rotated size. For example, a hit piece of width 2 at
             // x=5 and a moving piece of width 1 on the +X face give x = 5 + 1 + 0.5 = 6.5.
-            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer)))
+            if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer)))
             {
                 if (hit.collider.gameObject.GetComponent<Obstruction>() != null)
                 {

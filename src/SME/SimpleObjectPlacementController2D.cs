@@ -51,9 +51,9 @@ namespace SME {
 		public override void CreateObject(string objectName) {
 			string groupName = PrefabGroup.GetPrefabGroupFromGameObject(objectName);
 			if(groupName == null) {
-				groupName = Singleton<SnappyMapEditor>.Instance.currentPrefabGroup.name;
+				groupName = SnappyMapEditor.Instance.currentPrefabGroup.name;
 			}
-			GameObject instantiate = (Singleton<SnappyMapEditor>.Instance.prefabManager.GetMapEditorPrefab(groupName, PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName)));
+			GameObject instantiate = (SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(groupName, PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName)));
 			if(instantiate == null) {
 				Debug.LogError("Object " + objectName + " does not seem to exist");
 				SetState(State.viewing);
@@ -71,7 +71,7 @@ namespace SME {
 			currentObjectName = objectName;
 			// The editing layer keeps the object being placed apart from placed ones, which the
 			// raycasts look for on the obstruction layer.
-			currentObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.editingLayer);
+			currentObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance.editingLayer);
 			currentState = State.placing;
 
 		}
@@ -82,10 +82,10 @@ namespace SME {
 		/// </summary>
 		protected override void Place() {
 			if(currentPlacementObstruction2D.canBuild) {
-				currentObject.layer = LayerMask.NameToLayer(Singleton<SnappyMapEditor>.Instance.obstructionLayer);
+				currentObject.layer = LayerMask.NameToLayer(SnappyMapEditor.Instance.obstructionLayer);
 				currentObject.GetComponent<PlacementObstruction2D>().Deselect();
 				//Reset the parent transform of the current object to clear the MapManagers offset in SaveMap()
-				currentObject.transform.parent = Singleton<SnappyMapEditor>.Instance.mapManager.GetMapRoot().transform;
+				currentObject.transform.parent = SnappyMapEditor.Instance.mapManager.GetMapRoot().transform;
 				//After we've placed the current object, create a new object so we don't have to keep selecting an object type
 				CreateObject(currentObjectName);
 				if(isEditing) {
@@ -105,8 +105,8 @@ namespace SME {
 			RaycastHit2D hit;
 			// The ray is cast from the cursor point, so it hits the collider the cursor lies
 			// inside; hits on the grid are ignored.
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -125,8 +125,8 @@ namespace SME {
 		protected override void Delete() {
 			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -143,8 +143,8 @@ namespace SME {
 			}
 			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(Singleton<SnappyMapEditor>.Instance.obstructionLayer));
+			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if (hit.collider != null) {
 					if (hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						HideHighlightObject();

@@ -10,11 +10,11 @@ namespace SME
     {
         private void Awake()
         {
-            if (Singleton<SnappyMapEditor>.Instance.IsInEditMode())
+            if (SnappyMapEditor.Instance.IsInEditMode())
             {
                 DeactivateChildren();
             }
-            else if (Singleton<SnappyMapEditor>.Instance.IsInPlayMode())
+            else if (SnappyMapEditor.Instance.IsInPlayMode())
             {
                 ActivateChildren();
             }

@@ -32,7 +32,7 @@ namespace UnitySampleAssets._2D
             
             // The character moves only in play mode; when not in play mode a pending jump stays
             // set until play mode starts.
-            if(SME.Singleton<SME.SnappyMapEditor>.Instance.IsInPlayMode()) {
+            if(SME.SnappyMapEditor.Instance.IsInPlayMode()) {
 
                 // Read the inputs.
                 bool crouch = Input.GetKey(KeyCode.LeftControl);
