@@ -74,7 +74,7 @@ public class LevelController : PersistentSingleton<LevelController>
         }
         MultiplayerHandler handler = MultiplayerHandler.Instance;
         for (int i = 0; i < handler.UserGameData.Count; i++) {
-            GameObject item = (GameObject)Instantiate(LevelButtonPrefab);
+            GameObject item = Instantiate(LevelButtonPrefab);
             item.transform.SetParent(LevelItemsParent, false);
             LevelButton button = item.GetComponent<LevelButton>();
             button.levelId = i;

@@ -381,13 +381,13 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         // (myCharacter + 1) % 2 picks the other start point: with myCharacter 0 the peer spawns at
         // LevelStart1, with 1 at LevelStart0.
         GameObject peerStart = GameObject.Find("LevelStart" + (myCharacter + 1) % 2);
-        ThisPlayer = ((GameObject)Instantiate(PlayerPrefabs[myCharacter], playerStart.transform.position, playerStart.transform.rotation)).GetComponent<CorgiController>();
+        ThisPlayer = Instantiate(PlayerPrefabs[myCharacter], playerStart.transform.position, playerStart.transform.rotation).GetComponent<CorgiController>();
         ThisPlayer.Tick += ThisPlayer_Tick;
         GameManager.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         if (Peer != null) {
             Destroy(Peer.gameObject);
         }
-        Peer = ((GameObject)Instantiate(PeerPrefabs[(myCharacter + 1) % 2], peerStart.transform.position, peerStart.transform.rotation)).GetComponent<CorgiControllerMultiplayer>();
+        Peer = Instantiate(PeerPrefabs[(myCharacter + 1) % 2], peerStart.transform.position, peerStart.transform.rotation).GetComponent<CorgiControllerMultiplayer>();
         // The peer is driven only by received network data, so its Rigidbody2D is removed to keep
         // local physics from moving it.
         Destroy(Peer.gameObject.GetComponent<Rigidbody2D>());
@@ -439,7 +439,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         // its position and rotation are still valid for the new instance.
         Transform t = ThisPlayer.gameObject.transform;
         Destroy(ThisPlayer.gameObject);
-        ThisPlayer = ((GameObject)Instantiate(PlayerPrefabs[id], t.position, t.rotation)).GetComponent<CorgiController>();
+        ThisPlayer = Instantiate(PlayerPrefabs[id], t.position, t.rotation).GetComponent<CorgiController>();
         ThisPlayer.Tick += ThisPlayer_Tick;
         GameManager.Instance.Player = ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         // The peer is told about the change so it can swap its copy of this character with
@@ -451,7 +451,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     {
         Debug.Log("Received id: " + id);
         Destroy(Peer.gameObject);
-        Peer = ((GameObject)Instantiate(PeerPrefabs[id], levelStart1.transform.position, levelStart1.transform.rotation)).GetComponent<CorgiControllerMultiplayer>();
+        Peer = Instantiate(PeerPrefabs[id], levelStart1.transform.position, levelStart1.transform.rotation).GetComponent<CorgiControllerMultiplayer>();
         Destroy(Peer.gameObject.GetComponent<Rigidbody2D>());
         Debug.Log("Generated Peer Name: " + Peer.name);
     }
@@ -854,11 +854,11 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         }
         Destroy(ThisPlayer.gameObject);
         Destroy(Peer.gameObject);
-        ThisPlayer = ((GameObject)Instantiate(this.PlayerPrefabs[character], t1.position, t1.rotation)).GetComponent<CorgiController>();
+        ThisPlayer = Instantiate(this.PlayerPrefabs[character], t1.position, t1.rotation).GetComponent<CorgiController>();
         ThisPlayer.Tick += this.ThisPlayer_Tick;
         GameManager.Instance.Player = this.ThisPlayer.gameObject.GetComponent<CharacterBehavior>();
         this.myCharacter = character;
-        Peer = ((GameObject)Instantiate(this.PeerPrefabs[peerCharacter], t0.position, t0.rotation)).GetComponent<CorgiControllerMultiplayer>();
+        Peer = Instantiate(this.PeerPrefabs[peerCharacter], t0.position, t0.rotation).GetComponent<CorgiControllerMultiplayer>();
         Destroy(Peer.gameObject.GetComponent<Rigidbody2D>());
     }
 

@@ -368,7 +368,7 @@ namespace SME
                 {
                     // PlacementObstruction is added the first time a piece is selected and reused
                     // afterwards.
-                    currentPlacementObstruction = currentObject.AddComponent(typeof(PlacementObstruction)) as PlacementObstruction;
+                    currentPlacementObstruction = currentObject.AddComponent<PlacementObstruction>();
                     currentPlacementObstruction.Initialize();
                     currentPlacementObstruction.allowClipping = currentObjectObstruction.AllowOverlappingObstructions();
                 }
@@ -518,7 +518,7 @@ namespace SME
             currentObject.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(prefabGroupName, currentObject);
             currentObjectObstruction = currentObject.GetComponent<Obstruction>();
 
-            currentPlacementObstruction = currentObject.AddComponent(typeof(PlacementObstruction)) as PlacementObstruction;
+            currentPlacementObstruction = currentObject.AddComponent<PlacementObstruction>();
             currentPlacementObstruction.Initialize();
             currentPlacementObstruction.allowClipping = currentObjectObstruction.AllowOverlappingObstructions();
 
@@ -683,12 +683,12 @@ namespace SME
         protected virtual GameObject CreateMoveGizmo()
         {
             // Spawned far below the map; ShowMoveGizmo moves it into place.
-            return Instantiate(moveGizmoPrefab, new Vector3(0, -int.MaxValue, 0), Quaternion.identity) as GameObject;
+            return Instantiate(moveGizmoPrefab, new Vector3(0, -int.MaxValue, 0), Quaternion.identity);
         }
 
         protected virtual GameObject CreateRotateGizmo()
         {
-                return Instantiate(rotateGizmoPrefab, new Vector3(0, -int.MaxValue, 0), Quaternion.identity) as GameObject;
+                return Instantiate(rotateGizmoPrefab, new Vector3(0, -int.MaxValue, 0), Quaternion.identity);
         }
 
         protected virtual bool HitUIObject()

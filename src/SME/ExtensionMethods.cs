@@ -12,7 +12,7 @@ namespace SME
         // The clone keeps the prefab's name (no "(Clone)"), so a saved name finds its prefab again.
         public static GameObject Instantiate(this GameObject prefab, Vector3 position, Quaternion rotation)
         {
-            GameObject clone = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+            GameObject clone = UnityEngine.Object.Instantiate(prefab, position, rotation);
             clone.name = prefab.name;
             return clone;
         }

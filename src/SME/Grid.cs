@@ -29,7 +29,7 @@ namespace SME
             Obstruction obstruction = GetComponent<Obstruction>();
             if (obstruction == null)
             {
-                obstruction = gameObject.AddComponent(typeof(Obstruction)) as Obstruction;
+                obstruction = gameObject.AddComponent<Obstruction>();
             }
             // Height 0: a piece on the top face lands at y = 0 + 0/2 + its height/2, bottom on y = 0.
             obstruction.SetDimensions(w, 0, h);

@@ -447,11 +447,11 @@ namespace SME
             DisableAllPanels();
 
             // Slider limits are set from the editor's size range each time the panel opens.
-            widthSlider.minValue = (float)SnappyMapEditor.Instance.mapMinSize;
-            widthSlider.maxValue = (float)SnappyMapEditor.Instance.mapMaxSize;
+            widthSlider.minValue = SnappyMapEditor.Instance.mapMinSize;
+            widthSlider.maxValue = SnappyMapEditor.Instance.mapMaxSize;
 
-            heightSlider.minValue = (float)SnappyMapEditor.Instance.mapMinSize;
-            heightSlider.maxValue = (float)SnappyMapEditor.Instance.mapMaxSize;
+            heightSlider.minValue = SnappyMapEditor.Instance.mapMinSize;
+            heightSlider.maxValue = SnappyMapEditor.Instance.mapMaxSize;
 
             newMapPanel.SetActive(true);
         }

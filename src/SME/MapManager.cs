@@ -32,7 +32,7 @@ namespace SME
             {
                 // Only one grid is created: skipped when a Grid singleton already exists or no
                 // prefab is assigned.
-                gridInstance = GameObject.Instantiate(gridPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                gridInstance = GameObject.Instantiate(gridPrefab, Vector3.zero, Quaternion.identity);
                 gridInstance.transform.parent = transform;
                 gridInstance.GetComponent<Grid>().HideGrid();
             }

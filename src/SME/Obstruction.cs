@@ -34,7 +34,7 @@ namespace SME
             if (boxCollider == null)
             {
                 // Collider size follows the grid-cell dimensions given by sizeX, sizeY and sizeZ.
-                boxCollider = gameObject.AddComponent(typeof(BoxCollider)) as BoxCollider;
+                boxCollider = gameObject.AddComponent<BoxCollider>();
                 boxCollider.size = new Vector3(sizeX, sizeY, sizeZ);
             }
         }
@@ -99,7 +99,7 @@ namespace SME
             //Adds box collider is not set in the inspector
             if (boxCollider == null)
             {
-                boxCollider = gameObject.AddComponent(typeof(BoxCollider)) as BoxCollider;
+                boxCollider = gameObject.AddComponent<BoxCollider>();
             }
 
             boxCollider.size = new Vector3(sizeX, sizeY, sizeZ);

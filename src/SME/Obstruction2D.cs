@@ -29,7 +29,7 @@ namespace SME {
 		/// </summary>
 		protected virtual void Awake() {
 			if(boxCollider == null) {
-				boxCollider = gameObject.AddComponent(typeof(BoxCollider2D)) as BoxCollider2D;
+				boxCollider = gameObject.AddComponent<BoxCollider2D>();
 				boxCollider.size = new Vector2(sizeX, sizeY);
 			}
 		}
@@ -68,7 +68,7 @@ namespace SME {
 			sizeX = x;
 			sizeY = y;
 			if(boxCollider == null) {
-				boxCollider = gameObject.AddComponent(typeof(BoxCollider2D)) as BoxCollider2D;
+				boxCollider = gameObject.AddComponent<BoxCollider2D>();
 			}
 			boxCollider.size = new Vector2(sizeX, sizeY);
 		}

@@ -320,7 +320,7 @@ namespace SME
 
             // PlacementObstruction is added before the Obstruction settings are read, and
             // allowClipping copies the piece's overlap rule onto it.
-            currentPlacementObstruction = currentObject.AddComponent(typeof(PlacementObstruction)) as PlacementObstruction;
+            currentPlacementObstruction = currentObject.AddComponent<PlacementObstruction>();
             currentPlacementObstruction.Initialize();
 
             currentObjectObstruction = currentObject.GetComponent<Obstruction>();

@@ -64,7 +64,7 @@ namespace SME {
 			currentObject.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(groupName, currentObject);
 			// The placement obstruction is added and initialised before the allowClipping copy
 			// below, since Initialize sets up the collider that the validity checks use.
-			currentPlacementObstruction2D = currentObject.AddComponent(typeof(PlacementObstruction2D)) as PlacementObstruction2D;
+			currentPlacementObstruction2D = currentObject.AddComponent<PlacementObstruction2D>();
 			currentPlacementObstruction2D.Initialize();
 			currentObjectObstruction2D = currentObject.GetComponent<Obstruction2D>();
 			currentPlacementObstruction2D.allowClipping = currentObjectObstruction2D.AllowOverlappingObstructions();
