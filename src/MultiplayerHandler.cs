@@ -58,7 +58,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     public PeerMessage messageToSend;
 
-    private float lastRecievedDataTime;
+    private float lastReceivedDataTime;
 
     public Text PeerNameLabel;
 
@@ -755,7 +755,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         waitingForReady = false;
         hasLevelStarted = false;
         waitCount = 0;
-        lastRecievedDataTime = 0;
+        lastReceivedDataTime = 0;
         RedGateOpened = false;
         BlueGateOpened = false;
         IAmFinished = false;
@@ -878,11 +878,11 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
         PhotonNetwork.OnEventCall += HandleActionDataReceived;
     }
 
-    private void OnApplicationFocus(bool pauseStatus)
+    private void OnApplicationFocus(bool hasFocus)
     {
-        // Despite its name, this flag is true when the app regains focus; then a dropped online
-        // connection gets a new helper, while losing focus disconnects an online session.
-        if (pauseStatus) {
+        // When the app regains focus, a dropped online connection gets a new helper, while losing
+        // focus disconnects an online session.
+        if (hasFocus) {
             if (!_isSinglePlayer) {
                 if (!PhotonNetwork.connected) {
                     PhotonHelper.Disconnect();
@@ -928,10 +928,10 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
                     // Data messages carry a send time; any that arrive older than the last one
                     // applied are dropped so an unreliable, out-of-order packet cannot move the
                     // peer backwards.
-                    if (lastRecievedDataTime > message.Time) {
+                    if (lastReceivedDataTime > message.Time) {
                         return;
                     }
-                    lastRecievedDataTime = message.Time;
+                    lastReceivedDataTime = message.Time;
                     Peer.HandleMessage(message);
                     break;
                 case PeerMessageType.Object:

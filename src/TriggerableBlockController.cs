@@ -26,8 +26,8 @@ public class TriggerableBlockController : MonoBehaviour
         if (isDoor)
         {
             var nameSplit = gameObject.name.Split('_');
-            var dootIndex = nameSplit[1];
-            var activeDoor = GameObject.Find("Door_" + dootIndex + "_Active");
+            var doorColor = nameSplit[1];
+            var activeDoor = GameObject.Find("Door_" + doorColor + "_Active");
             ActivePosition = activeDoor.transform.position;
             ActiveRotation = activeDoor.transform.rotation;
             activeDoor.SetActive(false);

@@ -13,11 +13,7 @@ namespace SME
         {
             Down,
             Hold,
-            Up,
-            // The callers' other names for Down
-            Pressed = Down,
-            pushDown = Down,
-            Engaged = Down
+            Up
         }
 
         public static event Action<ButtonStatus> selectObjectEvent;

@@ -31,8 +31,7 @@ namespace SME
             return attributes != null ? attributes.mapSize : Vector2.zero;
         }
 
-        // Spelled as the callers spell it
-        public void SetMapAttribues(MapAttributes mapAttributes)
+        public void SetMapAttributes(MapAttributes mapAttributes)
         {
             attributes = mapAttributes;
         }

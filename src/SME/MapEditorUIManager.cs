@@ -298,7 +298,7 @@ namespace SME
 
         protected virtual void HandleViewModeEvent(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 ViewMode();
             }
@@ -306,7 +306,7 @@ namespace SME
 
         protected virtual void HandleEditModeEvent(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 EditMode();
             }
@@ -314,7 +314,7 @@ namespace SME
 
         protected virtual void HandleDeleteModeEvent(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 DeleteMode();
             }
@@ -322,7 +322,7 @@ namespace SME
 
         protected virtual void HandleMoveModeEvent(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 MoveMode();
             }
@@ -330,7 +330,7 @@ namespace SME
 
         protected virtual void HandleRotateModeEvent(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 RotateMode();
             }
@@ -632,7 +632,7 @@ namespace SME
         {
             // Any press or release of the settings key stops an unfinished preview capture.
             isTakingMapPreview = false;
-            if (status == InputManager.ButtonStatus.Pressed)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 // The same key opens settings and, when settings are showing, closes them to the
                 // default panels.

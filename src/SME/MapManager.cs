@@ -443,7 +443,7 @@ namespace SME
                 attributes.mapPreviewImage = new Texture2D(width, height);
                 attributes.mapPreviewImage.LoadImage(Convert.FromBase64String(previewData.InnerText));
             }
-            map.SetMapAttribues(attributes);
+            map.SetMapAttributes(attributes);
             // Throws if no success callback is given, since success is invoked without a null
             // check.
             success(map);

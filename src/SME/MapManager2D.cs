@@ -25,8 +25,8 @@ namespace SME {
 		/// </summary>
 		public override bool IsMapValid() {
 			
-			PlacementObstruction2D[] invalid = FindObjectsOfType<PlacementObstruction2D>();
-			foreach (PlacementObstruction2D obstruction in invalid) {
+			PlacementObstruction2D[] obstructions = FindObjectsOfType<PlacementObstruction2D>();
+			foreach (PlacementObstruction2D obstruction in obstructions) {
 				if (!obstruction.canBuild) {
 					return false;
 				}
@@ -36,8 +36,8 @@ namespace SME {
 		
 		public override GameObject[] GetInvalidObjects() {
 			System.Collections.Generic.List<GameObject> invalidObjects = new System.Collections.Generic.List<GameObject>();
-			PlacementObstruction2D[] invalid = FindObjectsOfType<PlacementObstruction2D>();
-			foreach (PlacementObstruction2D obstruction in invalid) {
+			PlacementObstruction2D[] obstructions = FindObjectsOfType<PlacementObstruction2D>();
+			foreach (PlacementObstruction2D obstruction in obstructions) {
 				if (!obstruction.canBuild) {
 					invalidObjects.Add(obstruction.gameObject);
 				}
@@ -119,20 +119,20 @@ namespace SME {
 					error = true;
 					break;
 				}
-				GameObject g = null;
+				GameObject prefabToInstantiate = null;
 				
 				// The saved name carries the prefab group, which is split off to look up the
 				// prefab.
-				g = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
+				prefabToInstantiate = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(PrefabGroup.GetPrefabGroupFromGameObject(name), PrefabGroup.GetGameObjectNameWithoutPrefabGroup(name));
 				
-				if(g == null) {
+				if(prefabToInstantiate == null) {
 					if(mapLoadedCallback != null) {
 						mapLoadedCallback(false, "Unable to find specified prefab, " + name);
 					}
 					error = true;
 					break;
 				}
-				GameObject instantiated = g.Instantiate(new Vector3(xPos, yPos, zPos), new Vector3(xRot, yRot, zRot));
+				GameObject instantiated = prefabToInstantiate.Instantiate(new Vector3(xPos, yPos, zPos), new Vector3(xRot, yRot, zRot));
 				// The group prefix is put back on the name so the object can be found again when
 				// editing or saving.
 				instantiated.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(PrefabGroup.GetPrefabGroupFromGameObject(name), instantiated.name);

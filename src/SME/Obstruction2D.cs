@@ -82,16 +82,16 @@ namespace SME {
 		/// </summary>
 		public virtual Vector2 GetDimensionsWithRotation() {
 			int modX = sizeX;
-			int modZ = sizeY;
-			int values = Mathf.RoundToInt(transform.rotation.eulerAngles.z);
-			if(values == 0 || values == 180) {
+			int modY = sizeY;
+			int rotZ = Mathf.RoundToInt(transform.rotation.eulerAngles.z);
+			if(rotZ == 0 || rotZ == 180) {
 				modX = sizeX;
-				modZ = sizeY;
-			} else if(values == 90 || values == 270) {
+				modY = sizeY;
+			} else if(rotZ == 90 || rotZ == 270) {
 				modX = sizeY;
-				modZ = sizeX;
+				modY = sizeX;
 			}
-			return new Vector2(modX, modZ);
+			return new Vector2(modX, modY);
 		}
 		
 		public Bounds GetBounds() {

@@ -81,7 +81,7 @@ namespace SME
         /// </summary>
         protected virtual void HandleLeftClick(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.pushDown)
+            if (status == InputManager.ButtonStatus.Down)
             {
                 if (HitUIObject())
                 {
@@ -105,7 +105,7 @@ namespace SME
 
         protected virtual void HandleRotateLeft(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.pushDown &&
+            if (status == InputManager.ButtonStatus.Down &&
                     currentState == State.placing)
             {
                 // Rotation steps by the piece's snap angle when snapping is on, otherwise by one
@@ -123,7 +123,7 @@ namespace SME
 
         protected virtual void HandleRotateRight(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.pushDown &&
+            if (status == InputManager.ButtonStatus.Down &&
                     currentState == State.placing)
             {
                 if (currentObjectObstruction.IsRotationSnapped())
@@ -139,16 +139,16 @@ namespace SME
 
         protected virtual void HandleRotateUp(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.pushDown &&
+            if (status == InputManager.ButtonStatus.Down &&
                     currentState == State.placing)
             {
                 // The ray is cast at the piece's own height from the camera's horizontal position,
                 // so the hit face shows which side the camera looks from. That picks the axis to
                 // tilt around: forward for an X face, right for a Z face.
-                Vector3 temp = new Vector3(Camera.main.transform.position.x,
-                                           currentObject.transform.position.y,
-                                           Camera.main.transform.position.z);
-                Ray ray = new Ray(temp, currentObject.transform.position - temp);
+                Vector3 rayOrigin = new Vector3(Camera.main.transform.position.x,
+                                                currentObject.transform.position.y,
+                                                Camera.main.transform.position.z);
+                Ray ray = new Ray(rayOrigin, currentObject.transform.position - rayOrigin);
                 RaycastHit hit;
 
                 if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.editingLayer)))
@@ -183,14 +183,14 @@ namespace SME
 
         protected virtual void HandleRotateDown(InputManager.ButtonStatus status)
         {
-            if (status == InputManager.ButtonStatus.pushDown &&
+            if (status == InputManager.ButtonStatus.Down &&
                     currentState == State.placing)
             {
                 // Mirrors HandleRotateUp with negated angles.
-                Vector3 temp = new Vector3(Camera.main.transform.position.x,
-                                           currentObject.transform.position.y,
-                                           Camera.main.transform.position.z);
-                Ray ray = new Ray(temp, currentObject.transform.position - temp);
+                Vector3 rayOrigin = new Vector3(Camera.main.transform.position.x,
+                                                currentObject.transform.position.y,
+                                                Camera.main.transform.position.z);
+                Ray ray = new Ray(rayOrigin, currentObject.transform.position - rayOrigin);
                 RaycastHit hit;
 
                 if (Physics.Raycast(ray, out hit, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.editingLayer)))

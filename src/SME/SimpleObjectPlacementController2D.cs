@@ -26,7 +26,7 @@ namespace SME {
 		/// Rotates by the snap angle when snapping is on, otherwise by one degree per press.
 		/// </summary>
 		protected override void HandleRotateLeft(InputManager.ButtonStatus status) {
-			if(status == InputManager.ButtonStatus.Engaged && currentState == State.placing) {
+			if(status == InputManager.ButtonStatus.Down && currentState == State.placing) {
 				if(currentObjectObstruction2D.IsRotationSnapped()) {
 					Rotate(Vector3.forward, -currentObjectObstruction2D.GetRotationSnapAngle());
 				} else {
@@ -36,7 +36,7 @@ namespace SME {
 		}
 		
 		protected override void HandleRotateRight(InputManager.ButtonStatus status) {
-			if(status == InputManager.ButtonStatus.Engaged && currentState == State.placing) {
+			if(status == InputManager.ButtonStatus.Down && currentState == State.placing) {
 				if(currentObjectObstruction2D.IsRotationSnapped()) {
 					Rotate(Vector3.forward, currentObjectObstruction2D.GetRotationSnapAngle());
 				} else {
@@ -53,14 +53,14 @@ namespace SME {
 			if(groupName == null) {
 				groupName = SnappyMapEditor.Instance.currentPrefabGroup.name;
 			}
-			GameObject instantiate = (SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(groupName, PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName)));
-			if(instantiate == null) {
+			GameObject prefab = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(groupName, PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName));
+			if(prefab == null) {
 				Debug.LogError("Object " + objectName + " does not seem to exist");
 				SetState(State.viewing);
 				return;
 			}
 			// The new object starts at hidePosition until MoveObject puts it under the cursor.
-			currentObject = instantiate.Instantiate(hidePosition, Vector3.zero);
+			currentObject = prefab.Instantiate(hidePosition, Vector3.zero);
 			currentObject.name = PrefabGroup.GetGameObjectNameWithPrefabGroup(groupName, currentObject);
 			// The placement obstruction is added and initialised before the allowClipping copy
 			// below, since Initialize sets up the collider that the validity checks use.
@@ -101,12 +101,12 @@ namespace SME {
 		/// position and rotation, and the old one is kept inactive until the new one is placed.
 		/// </summary>
 		protected override void Edit() {
-			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
+			Vector2 mouseWorldPosition = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
 			// The ray is cast from the cursor point, so it hits the collider the cursor lies
 			// inside; hits on the grid are ignored.
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
+			if (Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -123,10 +123,10 @@ namespace SME {
 		}
 		
 		protected override void Delete() {
-			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
+			Vector2 mouseWorldPosition = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
+			if (Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if(hit.collider != null) {
 					if(hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						return;
@@ -141,10 +141,10 @@ namespace SME {
 			if(highlightObject == null) {
 				highlightObject = CreateHighlightObject();
 			}
-			Vector2 roundMousePos = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
+			Vector2 mouseWorldPosition = new Vector2(Camera.main.ScreenToWorldPoint(Input.mousePosition).x, Camera.main.ScreenToWorldPoint(Input.mousePosition).y);
 			RaycastHit2D hit;
-			if (Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
-				hit = Physics2D.Raycast(roundMousePos, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
+			if (Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer))) {
+				hit = Physics2D.Raycast(mouseWorldPosition, Vector2.zero, maxRayLength, LayerMask.GetMask(SnappyMapEditor.Instance.obstructionLayer));
 				if (hit.collider != null) {
 					if (hit.transform.gameObject.GetComponent<Grid2D>() != null) {
 						HideHighlightObject();
@@ -164,11 +164,11 @@ namespace SME {
 		}
 
 		protected override void MoveObject() {
-			Vector3 TESTVAR = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector3 mouseWorldPosition = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 			// Keeps the object on a fixed z plane in front of the grid; snapping comes after the
 			// move.
-			TESTVAR = new Vector3(TESTVAR.x, TESTVAR.y, defaultZPlane);
-			currentObject.transform.position = TESTVAR;
+			mouseWorldPosition = new Vector3(mouseWorldPosition.x, mouseWorldPosition.y, defaultZPlane);
+			currentObject.transform.position = mouseWorldPosition;
 			if(currentObjectObstruction2D.IsSnappedToGrid()) {
 				currentObjectObstruction2D.SnapToGrid();
 			}
