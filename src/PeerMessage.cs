@@ -50,7 +50,7 @@ public class PeerMessage
 
         byte[] dataBytes = new byte[0];
 
-        if (this.messageType == 2)
+        if (this.messageType == PeerMessageType.Object)
         {
             dataLength = 14;
 
@@ -59,12 +59,12 @@ public class PeerMessage
             dataLength += nameData.Length;
         }
 
-        if ((this.messageType == 3) || ((this.messageType == 4)))
+        if (this.messageType == PeerMessageType.Action || this.messageType == PeerMessageType.Level)
         {
             dataLength = 3;
         }
 
-        if (this.messageType == 3)
+        if (this.messageType == PeerMessageType.Action)
         {
             dataBytes = Encoding.UTF8.GetBytes(this.actionMessage.message);
 
@@ -75,7 +75,7 @@ public class PeerMessage
 
         bytes.Add(this.messageType);
 
-        if (this.messageType == 1)
+        if (this.messageType == PeerMessageType.Data)
         {
             bytes.AddRange(BitConverter.GetBytes(this.peerPosition.x));
 
@@ -92,7 +92,7 @@ public class PeerMessage
             bytes.AddRange(BitConverter.GetBytes(this.Time));
         }
 
-        if (this.messageType == 2)
+        if (this.messageType == PeerMessageType.Object)
         {
             bytes.Add((byte)nameData.Length);
 
@@ -103,7 +103,7 @@ public class PeerMessage
             bytes.AddRange(nameData);
         }
 
-        if (this.messageType == 3)
+        if (this.messageType == PeerMessageType.Action)
         {
             bytes.Add((byte)dataBytes.Length);
 
@@ -113,7 +113,7 @@ public class PeerMessage
 
         }
 
-        if (this.messageType == 4)
+        if (this.messageType == PeerMessageType.Level)
         {
             bytes.Add(this.levelMessage.messagetype);
 
@@ -127,53 +127,45 @@ public class PeerMessage
     {
         PeerMessage message = new PeerMessage(source[0]);
 
-        if (message.messageType == 1 && source.Length == 26)
+        if (message.messageType == PeerMessageType.Data && source.Length == 26)
         {
-            {
-                message.isValid = true;
+            message.isValid = true;
 
-                message.peerPosition = new Vector3(BitConverter.ToSingle(source, 1), BitConverter.ToSingle(source, 5));
+            message.peerPosition = new Vector3(BitConverter.ToSingle(source, 1), BitConverter.ToSingle(source, 5));
 
-                message.peerSpeed = new Vector2(BitConverter.ToSingle(source, 9), BitConverter.ToSingle(source, 13));
+            message.peerSpeed = new Vector2(BitConverter.ToSingle(source, 9), BitConverter.ToSingle(source, 13));
 
-                message.peerScaleX = BitConverter.ToSingle(source, 17);
+            message.peerScaleX = BitConverter.ToSingle(source, 17);
 
-                message.isPeerGrounded = BitConverter.ToBoolean(source, 21);
+            message.isPeerGrounded = BitConverter.ToBoolean(source, 21);
 
-                message.Time = BitConverter.ToSingle(source, 22);
-            }
+            message.Time = BitConverter.ToSingle(source, 22);
         }
-        if (message.messageType == 2 && source.Length >= 10)
+        if (message.messageType == PeerMessageType.Object && source.Length >= 10)
         {
-            {
-                message.isValid = true;
+            message.isValid = true;
 
-                byte[] stringData = new byte[source[1]];
+            byte[] stringData = new byte[source[1]];
 
-                Array.Copy(source, 10, stringData, 0, source[1]);
+            Array.Copy(source, 10, stringData, 0, source[1]);
 
-                message.objectMessage = new MovingObjectMessage(Encoding.UTF8.GetString(stringData), new Vector3(BitConverter.ToSingle(source, 2), BitConverter.ToSingle(source, 6)));
-            }
+            message.objectMessage = new MovingObjectMessage(Encoding.UTF8.GetString(stringData), new Vector3(BitConverter.ToSingle(source, 2), BitConverter.ToSingle(source, 6)));
         }
-        if (message.messageType == 3 && source.Length >= 3)
+        if (message.messageType == PeerMessageType.Action && source.Length >= 3)
         {
-            {
-                message.isValid = true;
+            message.isValid = true;
 
-                byte[] dataBytes = new byte[source[1]];
+            byte[] dataBytes = new byte[source[1]];
 
-                Array.Copy(source, 3, dataBytes, 0, source[1]);
+            Array.Copy(source, 3, dataBytes, 0, source[1]);
 
-                message.actionMessage = new ActionMessage(source[2], Encoding.UTF8.GetString(dataBytes));
-            }
+            message.actionMessage = new ActionMessage(source[2], Encoding.UTF8.GetString(dataBytes));
         }
-        if (message.messageType == 4 && source.Length == 3)
+        if (message.messageType == PeerMessageType.Level && source.Length == 3)
         {
-            {
-                message.isValid = true;
+            message.isValid = true;
 
-                message.levelMessage = new LevelMessage(source[1], source[2]);
-            }
+            message.levelMessage = new LevelMessage(source[1], source[2]);
         }
 
         return message;

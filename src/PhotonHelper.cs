@@ -15,7 +15,7 @@ public class PhotonHelper
 
         PlayGamesPlatform.InitializeInstance(config);
         PlayGamesPlatform.Activate();
-        PhotonNetwork.ConnectUsingSettings("1.2.6");
+        PhotonNetwork.ConnectUsingSettings(MultiplayerHandler.GameVersion);
         Social.localUser.Authenticate(ProcessAuthentication);
     }
 
