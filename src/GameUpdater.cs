@@ -214,8 +214,7 @@ public class GameUpdater : MonoBehaviour
             var toRemove = UserGameData.Select(a => a.levelName).Except(MultiplayerHandler.Instance.LevelFiles).ToList();
             foreach(var level in toRemove)
             {
-                var levelToRemove = level;
-                UserGameData.RemoveAll(a => a.levelName == levelToRemove);
+                UserGameData.RemoveAll(a => a.levelName == level);
             }
         }
         else

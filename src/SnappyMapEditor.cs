@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SME;
 
 namespace SME;
 
@@ -31,7 +30,7 @@ public class SnappyMapEditor : Singleton<SnappyMapEditor>
     public int mapPreviewImageWidth = 512;
     public int mapPreviewImageHeight = 512;
     /// <summary>
-    /// Not used in the code shown here, so its unit cannot be stated.
+    /// Milliseconds a frame may spend loading a map before a balanced load waits for the next frame.
     /// </summary>
     public int loadingMaxFrameTime = 1000;
     public string obstructionLayer = "SME_Obstruction";

@@ -578,7 +578,7 @@ namespace SME
                     highlightObject.transform.rotation = obstruction.transform.rotation;
                     // Highlight box matches the piece's dimensions plus 0.1 per axis so it
                     // encloses it: (1, 2, 1) becomes (1.1, 2.1, 1.1).
-                    highlightObject.transform.localScale = new Vector3(obstruction.GetDimensions().x, obstruction.GetDimensions().y, obstruction.GetDimensions().z) + new Vector3(0.1f, 0.1f, 0.1f);
+                    highlightObject.transform.localScale = obstruction.GetDimensions() + new Vector3(0.1f, 0.1f, 0.1f);
                     // Accessing material gives this renderer its own instance, so the tint changes
                     // only the highlight.
                     highlightObject.GetComponent<Renderer>().material.color = color;

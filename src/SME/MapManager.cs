@@ -204,8 +204,7 @@ namespace SME
 
         public virtual void LoadMap(string mapName, bool useLoadBalancing = false, Action<bool, string> mapLoadedCallback = null)
         {
-            // This value is overwritten by TryGetValue, which sets it to null on a miss.
-            Map selectedMap = new Map(null);
+            Map selectedMap;
 
             if (maps == null)
                 LoadMaps();

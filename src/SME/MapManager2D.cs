@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Xml;
 using System.Globalization;
 
@@ -35,7 +36,7 @@ namespace SME {
 		}
 		
 		public override GameObject[] GetInvalidObjects() {
-			System.Collections.Generic.List<GameObject> invalidObjects = new System.Collections.Generic.List<GameObject>();
+			List<GameObject> invalidObjects = new List<GameObject>();
 			PlacementObstruction2D[] obstructions = FindObjectsOfType<PlacementObstruction2D>();
 			foreach (PlacementObstruction2D obstruction in obstructions) {
 				if (!obstruction.canBuild) {

@@ -14,16 +14,16 @@ namespace SME
         public static string previewImageFolderName = "PrefabIcons";
         public Texture2D missingIcon;
 
-        protected Dictionary<string, Dictionary<string, UnityEngine.GameObject>> mapEditorObjects;
+        protected Dictionary<string, Dictionary<string, GameObject>> mapEditorObjects;
 
         protected virtual void Start()
         {
             mapEditorObjects = GetMapEditorPrefabs();
         }
 
-        protected virtual Dictionary<string, Dictionary<string, UnityEngine.GameObject>> GetMapEditorPrefabs()
+        protected virtual Dictionary<string, Dictionary<string, GameObject>> GetMapEditorPrefabs()
         {
-            Dictionary<string, Dictionary<string, UnityEngine.GameObject>> r = new Dictionary<string, Dictionary<string, UnityEngine.GameObject>>();
+            Dictionary<string, Dictionary<string, GameObject>> r = new Dictionary<string, Dictionary<string, GameObject>>();
 
             // Groups are read in list order, so when two groups share a name the first one wins
             // and the later one is skipped with a warning.
@@ -36,14 +36,14 @@ namespace SME
                 }
                 else
                 {
-                    r.Add(prefabGroup.name, new Dictionary<string, UnityEngine.GameObject>());
+                    r.Add(prefabGroup.name, new Dictionary<string, GameObject>());
                 }
 
                 foreach (string path in prefabGroup.paths)
                 {
                     // Resources.Load paths are relative to a Resources folder, so everything up to
                     // "Resources/" is stripped; "Props/Resources/Walls" becomes "Walls".
-                    foreach (UnityEngine.GameObject go in Resources.LoadAll(path.Split(new[] { "Resources/" }, StringSplitOptions.None).Last(), typeof(UnityEngine.GameObject)))
+                    foreach (GameObject go in Resources.LoadAll(path.Split(new[] { "Resources/" }, StringSplitOptions.None).Last(), typeof(GameObject)))
                     {
                         // Within one group, the first prefab with a given name wins, even when it
                         // comes from an earlier path.
@@ -66,14 +66,14 @@ namespace SME
         /// Builds the lookup on demand, because this can be called before Start has run. Returns
         /// null for an unknown group or name.
         /// </summary>
-        public virtual UnityEngine.GameObject GetMapEditorPrefab(string prefabGroup, string prefabName)
+        public virtual GameObject GetMapEditorPrefab(string prefabGroup, string prefabName)
         {
             if (mapEditorObjects == null)
             {
                 mapEditorObjects = GetMapEditorPrefabs();
             }
 
-            UnityEngine.GameObject gameObject;
+            GameObject gameObject;
             if (mapEditorObjects.ContainsKey(prefabGroup) && mapEditorObjects[prefabGroup].TryGetValue(prefabName, out gameObject))
             {
                 return gameObject;
@@ -84,15 +84,15 @@ namespace SME
             }
         }
 
-        public virtual UnityEngine.GameObject[] GetPrefabsInPrefabGroup(string prefabGroup)
+        public virtual GameObject[] GetPrefabsInPrefabGroup(string prefabGroup)
         {
-            List<UnityEngine.GameObject> r = new List<UnityEngine.GameObject>();
+            List<GameObject> r = new List<GameObject>();
 
             // Unlike GetMapEditorPrefab, this does not build the lookup, so it relies on Start
             // having run first. An unknown group gives an empty array.
             if (mapEditorObjects.ContainsKey(prefabGroup))
             {
-                foreach (KeyValuePair<string, UnityEngine.GameObject> kvp in mapEditorObjects[prefabGroup])
+                foreach (KeyValuePair<string, GameObject> kvp in mapEditorObjects[prefabGroup])
                 {
                     r.Add(kvp.Value);
                 }
@@ -132,7 +132,7 @@ namespace SME
         /// </summary>
         public virtual Texture2D GetPrefabIcon(string prefabGroupName, string objName)
         {
-            UnityEngine.GameObject go = GetMapEditorPrefab(prefabGroupName, objName);
+            GameObject go = GetMapEditorPrefab(prefabGroupName, objName);
 
             if (go == null)
             {

@@ -25,14 +25,14 @@ namespace SME
         protected Vector3 hidePosition = new Vector3(0f, -100000f, 0f);
 
         protected State currentState;
-        protected UnityEngine.GameObject currentObject;
+        protected GameObject currentObject;
 
         protected Obstruction currentObjectObstruction;
         protected PlacementObstruction currentPlacementObstruction;
 
         protected string currentObjectName;
 
-        protected UnityEngine.GameObject highlightObject;
+        protected GameObject highlightObject;
         /// <summary>
         /// True while a piece picked up by Edit is being moved, so that placing it returns to
         /// editing instead of spawning more copies.
@@ -41,7 +41,7 @@ namespace SME
         /// <summary>
         /// The piece picked up by Edit, kept inactive until its copy is placed.
         /// </summary>
-        protected UnityEngine.GameObject editedObject;
+        protected GameObject editedObject;
 
         // Use this for initialization
         protected virtual void Awake()
@@ -284,7 +284,7 @@ namespace SME
         }
 
         // Get the current object being edited
-        public UnityEngine.GameObject GetCurrentObject()
+        public GameObject GetCurrentObject()
         {
             return currentObject;
         }
@@ -303,7 +303,7 @@ namespace SME
                 prefabGroup = SnappyMapEditor.Instance.currentPrefabGroup.name;
             }
 
-            UnityEngine.GameObject gameObjectToSpawn = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(prefabGroup,
+            GameObject gameObjectToSpawn = SnappyMapEditor.Instance.prefabManager.GetMapEditorPrefab(prefabGroup,
                                             PrefabGroup.GetGameObjectNameWithoutPrefabGroup(objectName));
 
             if (gameObjectToSpawn == null)
@@ -435,7 +435,7 @@ namespace SME
                     highlightObject.transform.rotation = obj.transform.rotation;
                     // The cube is 0.1 larger on each axis than the piece, so it shows around the
                     // piece's surface instead of flickering against it.
-                    highlightObject.transform.localScale = new Vector3(obj.GetDimensions().x, obj.GetDimensions().y, obj.GetDimensions().z) + new Vector3(0.1f, 0.1f, 0.1f);
+                    highlightObject.transform.localScale = obj.GetDimensions() + new Vector3(0.1f, 0.1f, 0.1f);
                     highlightObject.GetComponent<Renderer>().material.color = color;
                 }
             }
@@ -535,9 +535,9 @@ namespace SME
         }
 
         // Create a cube that is rendered when hovering over an object
-        protected virtual UnityEngine.GameObject CreateHighlightObject()
+        protected virtual GameObject CreateHighlightObject()
         {
-            UnityEngine.GameObject cube = UnityEngine.GameObject.CreatePrimitive(PrimitiveType.Cube);
+            GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
             cube.name = "Highlight Object";
             cube.transform.position = hidePosition;
             // The collider is disabled so the highlight cube never blocks the mouse raycasts.
