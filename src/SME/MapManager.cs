@@ -116,14 +116,7 @@ namespace SME
 
             foreach (TextAsset text in Resources.LoadAll(path, typeof(TextAsset)))
             {
-                try
-                {
-                    LoadMapAttributes(new Map(text.text), text.name, MapAttributesLoaded, MapAttributesLoadError);
-                }
-                catch (Exception e)
-                {
-                    MapAttributesLoadError("Unable to load map " + text.name + ": " + e.Message);
-                }
+                LoadMapAttributes(new Map(text.text), text.name, MapAttributesLoaded, MapAttributesLoadError);
             }
         }
 
@@ -156,15 +149,8 @@ namespace SME
                     // only on LoadMap.
                     Map m = new Map(map);
 
-                    //Load Map Attributes; a broken map is reported and the others still load
-                    try
-                    {
-                        LoadMapAttributes(m, fInfo.Name, MapAttributesLoaded, MapAttributesLoadError);
-                    }
-                    catch (Exception e)
-                    {
-                        MapAttributesLoadError("Unable to load map " + fInfo.Name + ": " + e.Message);
-                    }
+                    //Load Map Attributes
+                    LoadMapAttributes(m, fInfo.Name, MapAttributesLoaded, MapAttributesLoadError);
 				}
 			}
         }
@@ -404,48 +390,55 @@ namespace SME
         //Loads map attributes from the XML string
         protected virtual void LoadMapAttributes(Map map, string name = null, Action<Map> success = null, Action<string> error = null)
         {
-            XmlDocument xmlDoc = new XmlDocument();
-            // A null resolver stops external entities and DTDs in map files from being fetched.
-            xmlDoc.XmlResolver = null;
-            xmlDoc.LoadXml(map.GetXMLData());
-
-            XmlNode mapInfo = xmlDoc.SelectSingleNode("Map/MapInfo");
-            
-			//Get Map Name
-			string mapName = name;
-
-            //Retrieve map size
-            XmlNode mapSize = xmlDoc.SelectSingleNode("Map/MapInfo/Size");
-            // Throws if Size, Width or Height is missing or not an integer.
-            Vector2 size = new Vector2(int.Parse(mapSize.SelectSingleNode("Width").InnerText), int.Parse(mapSize.SelectSingleNode("Height").InnerText));
-
-            //Get map preview image
-            XmlNode mapPreviewImage = xmlDoc.SelectSingleNode("Map/MapInfo/PreviewImage");
-            // A PreviewImage element with Width and Height is required; without it this throws.
-            int width = int.Parse(mapPreviewImage.SelectSingleNode("Width").InnerText);
-            int height = int.Parse(mapPreviewImage.SelectSingleNode("Height").InnerText);
-
-            //Set map map attributes
-            MapAttributes attributes = new MapAttributes();
-            attributes.mapName = mapName;
-            attributes.mapSize = size;
-            // Author, description and preview data are read where the map holds them.
-            XmlNode mapAuthor = mapInfo.SelectSingleNode("Author");
-            if (mapAuthor != null)
-                attributes.mapAuthor = mapAuthor.InnerText;
-            XmlNode mapDescription = mapInfo.SelectSingleNode("Description");
-            if (mapDescription != null)
-                attributes.mapDescription = mapDescription.InnerText;
-            XmlNode previewData = mapPreviewImage.SelectSingleNode("Data");
-            if (previewData != null)
+            try
             {
-                attributes.mapPreviewImage = new Texture2D(width, height);
-                attributes.mapPreviewImage.LoadImage(Convert.FromBase64String(previewData.InnerText));
+                XmlDocument xmlDoc = new XmlDocument();
+                // A null resolver stops external entities and DTDs in map files from being fetched.
+                xmlDoc.XmlResolver = null;
+                xmlDoc.LoadXml(map.GetXMLData());
+
+                XmlNode mapInfo = xmlDoc.SelectSingleNode("Map/MapInfo");
+            
+				//Get Map Name
+				string mapName = name;
+
+                //Retrieve map size
+                XmlNode mapSize = xmlDoc.SelectSingleNode("Map/MapInfo/Size");
+                // Throws if Size, Width or Height is missing or not an integer.
+                Vector2 size = new Vector2(int.Parse(mapSize.SelectSingleNode("Width").InnerText), int.Parse(mapSize.SelectSingleNode("Height").InnerText));
+
+                //Get map preview image
+                XmlNode mapPreviewImage = xmlDoc.SelectSingleNode("Map/MapInfo/PreviewImage");
+                // A PreviewImage element with Width and Height is required; without it this throws.
+                int width = int.Parse(mapPreviewImage.SelectSingleNode("Width").InnerText);
+                int height = int.Parse(mapPreviewImage.SelectSingleNode("Height").InnerText);
+
+                //Set map map attributes
+                MapAttributes attributes = new MapAttributes();
+                attributes.mapName = mapName;
+                attributes.mapSize = size;
+                // Author, description and preview data are read where the map holds them.
+                XmlNode mapAuthor = mapInfo.SelectSingleNode("Author");
+                if (mapAuthor != null)
+                    attributes.mapAuthor = mapAuthor.InnerText;
+                XmlNode mapDescription = mapInfo.SelectSingleNode("Description");
+                if (mapDescription != null)
+                    attributes.mapDescription = mapDescription.InnerText;
+                XmlNode previewData = mapPreviewImage.SelectSingleNode("Data");
+                if (previewData != null)
+                {
+                    attributes.mapPreviewImage = new Texture2D(width, height);
+                    attributes.mapPreviewImage.LoadImage(Convert.FromBase64String(previewData.InnerText));
+                }
+                map.SetMapAttributes(attributes);
+                // success is invoked without a null check, so a caller must give one.
+                success(map);
             }
-            map.SetMapAttributes(attributes);
-            // Throws if no success callback is given, since success is invoked without a null
-            // check.
-            success(map);
+            catch (Exception e)
+            {
+                // A map that cannot be read is reported, and the other maps still load.
+                error("Unable to load map " + name + ": " + e.Message);
+            }
         }
 
         //Loads gameobjects from nodes
