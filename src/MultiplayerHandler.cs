@@ -469,11 +469,11 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     {
         if (!_isSinglePlayer) {
             SendPlayerDead();
-            MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+            GetComponent<AudioSource>().PlayOneShot(DeadSound);
             StartCoroutine(LevelFailedPlaySound());
             LevelController.Instance.LevelFailed(LocalUserName, peer.name);
         } else {
-            MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+            GetComponent<AudioSource>().PlayOneShot(DeadSound);
             StartCoroutine(LevelFailedPlaySound());
             LevelController.Instance.LevelFailed(string.Empty, string.Empty);
         }
@@ -481,7 +481,7 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
 
     public void PeerHasDead()
     {
-        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(DeadSound);
+        GetComponent<AudioSource>().PlayOneShot(DeadSound);
         StartCoroutine(LevelFailedPlaySound());
         LevelController.Instance.LevelFailed(LocalUserName, peer.name);
     }
@@ -489,13 +489,13 @@ public class MultiplayerHandler : PersistentSingleton<MultiplayerHandler>
     private IEnumerator LevelFailedPlaySound()
     {
         yield return new WaitForSeconds(1f);
-        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelFailedSound);
+        GetComponent<AudioSource>().PlayOneShot(LevelFailedSound);
     }
 
     private IEnumerator LevelSuccessPlaySound()
     {
         yield return new WaitForSeconds(1f);
-        MultiplayerHandler.Instance.gameObject.GetComponent<AudioSource>().PlayOneShot(LevelSuccessSound);
+        GetComponent<AudioSource>().PlayOneShot(LevelSuccessSound);
     }
 
     public void PeerLevelFinished()
